@@ -34,7 +34,7 @@ namespace PelsaTix.ViewModels
             Title = "Job Application";
             // Questions becomes the same list instance as ReqQuestions or OpQuestions, depending
             // on the edit type, so edits made through Questions also change that source list.
-            if (JobApp.EditType == QEditType.CVREQ)
+            if (JobApp.EditType == JobApplyViewModel.EnumAppEditType.Req)
             {
                 JobApp.Questions = JobApp.ReqQuestions;
                 IsReq = true;
@@ -453,7 +453,7 @@ namespace PelsaTix.ViewModels
             }
 
             JobApp.Questions[i] = ChosenQuestion;
-            if (JobApp.EditType == QEditType.CVREQ)
+            if (JobApp.EditType == JobApplyViewModel.EnumAppEditType.Req)
             {
                 JobApp.ReqQuestions = JobApp.Questions;
             }

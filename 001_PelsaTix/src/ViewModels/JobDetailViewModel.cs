@@ -103,7 +103,7 @@ namespace PelsaTix.ViewModels
         }
 
 
-        public override void OnAppearing()
+        public new void OnAppearing()
         {            
             base.OnAppearing();
         }

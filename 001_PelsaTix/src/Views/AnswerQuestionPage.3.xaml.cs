@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace PelsaTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AnswerQuestionPage : ContentPage
     {
         public AnswerQuestionPage()

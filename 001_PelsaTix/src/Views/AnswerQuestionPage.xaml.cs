@@ -18,6 +18,7 @@ namespace PelsaTix.Views
         public AnswerQuestionPage(JobApplyModel mod, string chosenQ, bool hasPreset)
         {
             InitializeComponent();
+            BindableLayout.SetItemTemplate(Options, CreateQuestionOptionTemplate());
             BindingContext = _viewModel = new AnswerQuestionViewModel(mod, chosenQ, hasPreset);
         }
 

@@ -8,16 +8,10 @@ using Newtonsoft.Json;
 
 namespace PelsaTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CVListPage : ContentPage
     {
         private CVListPage BrowseItemsPage;
         private CollectionView ItemsListView;
-
-        public CVListPage()
-        {
-            InitializeComponent();
-        }
 
         private static object GetResource(string key)
         {
@@ -126,7 +120,7 @@ namespace PelsaTix.Views
                 Text = Mobile.noCvs
             });
             ItemsListView.EmptyView = emptyLayout;
-            ItemsListView.ItemTemplate = new DataTemplate(LoadItemTemplate);
+            ItemsListView.ItemTemplate = new DataTemplate(CreateCVItemView);
             listLayout.Children.Add(ItemsListView);
             contentGrid.Children.Add(listLayout);
 

@@ -7,6 +7,8 @@ namespace PelsaTix.Views
 {
     public partial class CVSelectPage : ContentPage
     {
+        private CollectionView ItemsListView;
+
         public CVSelectPage()
         {
             InitializeComponent();
@@ -27,7 +29,7 @@ namespace PelsaTix.Views
         private void InitializeComponent()
         {
             Shell.SetTabBarIsVisible(this, false);
-            SetBinding(TitleProperty, "Title");
+            this.SetBinding(TitleProperty, "Title");
             this.SetAppThemeColor(BackgroundColorProperty,
                 (Color)FindResource("WindowBackgroundColor"),
                 (Color)FindResource("WindowBackgroundColorDark"));

@@ -14,6 +14,9 @@ namespace PelsaTix.Views
 		/// </summary>
 		private sealed class CVItemTemplate
 		{
+			internal object[] parentValues;
+			internal CVSelectPage root;
+
 			internal object LoadDataTemplate()
 			{
 				StackLayout root = new StackLayout { Margin = new Thickness(0, 0, 0, 5) };

@@ -15,6 +15,8 @@ namespace PelsaTix.Views
         public JobApplyPage(string jobID, string jobTitle)
         {
             InitializeComponent();
+            BindableLayout.SetItemTemplate(ReqQuestionsList, BuildQuestionDataTemplate());
+            BindableLayout.SetItemTemplate(OpQuestionsList, LoadDataTemplate());
             BindingContext = _viewModel = new JobApplyViewModel(jobID, jobTitle);
         }
         protected override void OnAppearing()
@@ -24,16 +26,16 @@ namespace PelsaTix.Views
             SetTitle();
 
             // Drop any earlier subscription first, because OnAppearing runs each time the page is
-            // shown; without this, a second appearance would add a second handler and push the
-            // questions page twice.
+            // shown; without this, a second appearance would add a second handler and load the
+            // answers twice.
             MessagingCenter.Unsubscribe<JobApplyModel>(this, "AnswerQuestions");
             MessagingCenter.Subscribe<JobApplyModel>(this, "AnswerQuestions", (obj) =>
             {
-                // The message may arrive off the UI thread, and the modal push has to run on the
-                // main thread.
-                MainThread.BeginInvokeOnMainThread(async () =>
+                // The message may arrive off the UI thread, and the new binding context has to be
+                // set on the main thread.
+                MainThread.BeginInvokeOnMainThread(() =>
                 {
-                   await Navigation.PushModalAsync(new SecurityQuestionsPage(()=> { }));
+                   loadData(obj);
                 });
             });
         }

@@ -50,7 +50,7 @@ namespace PelsaTix.Views
                 catch
                 {
                     // something went wrong in the model creation, destroy the cache item
-                    Barrel.Current.Empty(keys: itemId);
+                    Barrel.Current.Empty(key: itemId);
 
                     // set layout and view model values to unavailable
                     Available.IsVisible = false;

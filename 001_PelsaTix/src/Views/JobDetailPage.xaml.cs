@@ -35,6 +35,7 @@ namespace PelsaTix.Views
         }
 
         public bool IsSavedJob;
+        List<string> appliedIds = new List<string>();
         public JobDetailPage(string JobId, bool isSavedJobs)
         {
             InitializeComponent();
@@ -42,9 +43,8 @@ namespace PelsaTix.Views
             // whether to track applications and record the view.
             this.IsSavedJob = isSavedJobs;
             BindingContext = _viewModel = new JobDetailViewModel(JobId, isSavedJobs);
-            LoadItemId(JobId);
-
             SetTitle(true);
+            GetJobShow(JobId);
         }
 
         protected override void OnAppearing()
@@ -115,7 +115,7 @@ namespace PelsaTix.Views
                     });
                 }
 
-                var returnedItem = await _viewModel.QueryJobId(itemId);
+                var returnedItem = _viewModel.LoadItem(itemId);
                 if (returnedItem != null)
                 {
                     JobModel = returnedItem;
@@ -160,10 +160,10 @@ namespace PelsaTix.Views
                     {
                         this.jobTypeCtn.IsVisible = false;
                     }
-                    this.posted.Text = returnedItem.DatePosted;
-                    if (returnedItem.Logo != null)
+                    this.posted.Text = returnedItem.PostedString;
+                    if (returnedItem.Img != null)
                     {
-                        this.img.Source = returnedItem.Logo.ToString();
+                        this.img.Source = returnedItem.Img.ToString();
                         // The logo value can itself point at "NoLogo.png". In that case the local
                         // placeholder is used with the same pink background as a missing logo.
                         if (this.img.Source.ToString().Contains("NoLogo.png"))
