@@ -7,6 +7,10 @@ namespace FFImageLoading.Forms
 {
     public class CachedImage : Image
     {
+        public new static readonly BindableProperty SourceProperty = Image.SourceProperty;
+
+        [TypeConverter(typeof(ImageSourceConverter))]
+        public new ImageSource Source { get => base.Source; set => base.Source = value; }
     }
 
     public class ImageSourceConverter : TypeConverter

@@ -2,6 +2,7 @@
 using System;
 using System.Linq;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 
 namespace Xamarin.Forms.PancakeView
@@ -9,7 +10,8 @@ namespace Xamarin.Forms.PancakeView
     public class PancakeView : ContentView
     {
         public static readonly BindableProperty CornerRadiusProperty = BindableProperty.Create(nameof(CornerRadius), typeof(CornerRadius), typeof(PancakeView), default(CornerRadius));
-        public static readonly BindableProperty BorderProperty = BindableProperty.Create(nameof(Border), typeof(Border), typeof(PancakeView));
+        public static readonly BindableProperty BorderProperty = BindableProperty.Create(nameof(Border), typeof(Border), typeof(PancakeView),
+            propertyChanged: (b, o, n) => { if (n is Border border) border.Parent = (Element)b; });
         public static readonly BindableProperty ShadowProperty = BindableProperty.Create(nameof(Shadow), typeof(DropShadow), typeof(PancakeView));
 
         public CornerRadius CornerRadius { get => (CornerRadius)GetValue(CornerRadiusProperty); set => SetValue(CornerRadiusProperty, value); }
@@ -17,7 +19,8 @@ namespace Xamarin.Forms.PancakeView
         public DropShadow Shadow { get => (DropShadow)GetValue(ShadowProperty); set => SetValue(ShadowProperty, value); }
     }
 
-    public class Border : BindableObject
+    // An element under the view it borders, so that its DynamicResource colours resolve there.
+    public class Border : Element
     {
         public static readonly BindableProperty ColorProperty = BindableProperty.Create(nameof(Color), typeof(Color), typeof(Border), Color.Default);
         public static readonly BindableProperty ThicknessProperty = BindableProperty.Create(nameof(Thickness), typeof(int), typeof(Border), 0);
@@ -57,12 +60,25 @@ namespace Xamarin.Forms.PancakeView
         public override object ConvertFromInvariantString(string value) => bool.Parse(value) ? new DropShadow() : null;
     }
 
-    public class BorderMarkupExtension : IMarkupExtension<Border>
+    // Color may name a DynamicResource, which the Border resolves where it is used.
+    public class BorderMarkupExtension : BindableObject, IMarkupExtension<Border>, IDynamicResourceHandler
     {
-        public Color Color { get; set; } = Color.Default;
+        public static readonly BindableProperty ColorProperty = BindableProperty.Create(nameof(Color), typeof(Color), typeof(BorderMarkupExtension), Color.Default);
+
+        string colorKey;
+
+        public Color Color { get => (Color)GetValue(ColorProperty); set => SetValue(ColorProperty, value); }
         public int Thickness { get; set; }
 
-        public Border ProvideValue(IServiceProvider serviceProvider) => new Border { Color = Color, Thickness = Thickness };
+        public Border ProvideValue(IServiceProvider serviceProvider)
+        {
+            var border = new Border { Color = Color, Thickness = Thickness };
+            if (colorKey != null)
+                border.SetDynamicResource(Border.ColorProperty, colorKey);
+            return border;
+        }
+
+        void IDynamicResourceHandler.SetDynamicResource(BindableProperty property, string key) => colorKey = key;
 
         object IMarkupExtension.ProvideValue(IServiceProvider serviceProvider) => ProvideValue(serviceProvider);
     }
