@@ -8,12 +8,6 @@ namespace PelsaTix.Resources.Custom {
 
         }
     }
-    public class CustomEntry : Entry {
-        public CustomEntry() {
-
-        }
-    }
-
     public class CustomEntryNoPad : Entry {
         public CustomEntryNoPad() {
 
