@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading.Tasks;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
@@ -40,8 +41,11 @@ namespace PelsaTix.Helpers
                 };
                 await PopupNavigation.Instance.PushAsync(page);
                 await Task.Delay(milliseconds);
+                // A popup opened on top keeps the message until that popup closes.
+                while (PopupNavigation.Instance.PopupStack.Contains(page) && PopupNavigation.Instance.PopupStack.Last() != page)
+                    await Task.Delay(250);
                 if (PopupNavigation.Instance.PopupStack.Contains(page))
-                    await PopupNavigation.Instance.RemovePageAsync(page);
+                    await PopupNavigation.Instance.PopAsync();
             });
         }
     }
