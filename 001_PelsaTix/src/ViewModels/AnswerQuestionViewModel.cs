@@ -4,13 +4,11 @@ using System.Collections.ObjectModel;
 using Xamarin.Forms;
 using System.Threading.Tasks;
 using PelsaTix.Helpers;
-using PelsaTix.Services;
 using PelsaTix.Models;
 using Rg.Plugins.Popup.Extensions;
 using MvvmHelpers.Commands;
 using System.Linq;
 using PelsaTix.Resources.TextResourcing;
-using PelsaTix.Pages;
 using HtmlLabel.Forms.Plugin.Abstractions;
 using System.Net.Mail;
 

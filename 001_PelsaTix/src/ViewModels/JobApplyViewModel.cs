@@ -10,7 +10,6 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
 using PelsaTix.Models;
-using PelsaTix.Services;
 using PelsaTix.Views;
 using MonkeyCache.FileStore;
 using MvvmHelpers;

@@ -1,5 +1,3 @@
-using PelsaTix.Interfaces;
-using PelsaTix.Services;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Essentials;

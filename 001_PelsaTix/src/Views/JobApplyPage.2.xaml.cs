@@ -1,6 +1,5 @@
 using PelsaTix.Helpers;
 using PelsaTix.Models;
-using PelsaTix.Services;
 using PelsaTix.ViewModels;
 using MonkeyCache;
 using Xamarin.Forms;

@@ -1,10 +1,9 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
-using PelsaTix.Core.Utils;
+using PelsaTix.Helpers;
 using PelsaTix.Models;
 using PelsaTix.ViewModels;
-using PelsaTix.Services;
 using FFImageLoading.Svg.Forms;
 
 namespace PelsaTix.Views
