@@ -2,7 +2,6 @@
 
 namespace PelsaTix.Droid
 {
-	[System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.1.0.5")]
 	public partial class Resource
 	{
 		static Resource()
