@@ -1,0 +1,62 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using HeadlessForms;
+using JobBoardServer;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using PelsaTix.Droid;
+using Xamarin.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace PelsaTix.Tests
+{
+    /// <summary>
+    /// What each test starts from: a fresh data folder (PELSATIX_DATA), the Forms statics reset, and the
+    /// job board server on a free loopback port with PELSATIX_SERVICES pointing at it. Start() starts the
+    /// app through the start's own MainActivity.Start. Tests are synchronous: Run, WaitFor and Pump run
+    /// the app's main loop on the test's thread.
+    /// </summary>
+    public abstract class AppTest : IDisposable
+    {
+        protected static readonly TimeSpan Timeout = TimeSpan.FromSeconds(20);
+
+        protected readonly string DataFolder = Path.Combine(Path.GetTempPath(), "pelsatix-test-" + Guid.NewGuid().ToString("N"));
+
+        protected readonly WebApplication Server;
+
+        protected AppTest()
+        {
+            Directory.CreateDirectory(DataFolder);
+            Environment.SetEnvironmentVariable("PELSATIX_DATA", DataFolder);
+            HeadlessPlatform.Reset();
+            Server = Task.Run(() => JobBoardServer.Server.StartAsync("http://127.0.0.1:0")).Result;
+            Environment.SetEnvironmentVariable("PELSATIX_SERVICES", Server.Urls.First());
+        }
+
+        protected App App { get; private set; }
+
+        protected Shell Shell => App.MainPage as Shell;
+
+        protected Store Store => Server.Services.GetRequiredService<Store>();
+
+        protected App Start(string ssID = null) => App = MainActivity.Start(ssID);
+
+        protected static void Run(Func<Task> action) => HeadlessPlatform.Run(action);
+
+        protected static bool WaitFor(Func<bool> condition) => HeadlessPlatform.WaitFor(condition, Timeout);
+
+        protected static void Pump(int milliseconds) => HeadlessPlatform.Pump(TimeSpan.FromMilliseconds(milliseconds));
+
+        public void Dispose()
+        {
+            Task.Run(() => Server.DisposeAsync().AsTask()).Wait();
+            HeadlessPlatform.Reset();
+            try { Directory.Delete(DataFolder, true); }
+            catch (IOException) { }
+        }
+    }
+}
