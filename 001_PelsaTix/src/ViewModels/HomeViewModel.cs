@@ -580,7 +580,7 @@ namespace PelsaTix.ViewModels
             Tuple<CountrySelectViewModel.EnumOutputType, com.LanvoTo.MobileAppService.Country> result = await popup.PopupClosedTask;
             if (result != null)
             {
-                if (result.Item1 == CountrySelectViewModel.EnumOutputType.Selection)
+                if (result.Item1 == CountrySelectViewModel.EnumOutputType.Ok)
                 {
                     if (result.Item2 != null)
                     {
@@ -766,7 +766,7 @@ namespace PelsaTix.ViewModels
             Tuple<MultiItemSelectListViewModel.EnumOutputType, List<SearchListModel>> result = await popup.PopupClosedTask;
             if (result != null)
             {
-                 if (result.Item1 == MultiItemSelectListViewModel.EnumOutputType.Selection)
+                 if (result.Item1 == MultiItemSelectListViewModel.EnumOutputType.Ok)
                 {
                     if (result.Item2 != null)
                     {

@@ -1,5 +1,4 @@
 using PelsaTix.Helpers;
-using PelsaTix.Interface;
 using PelsaTix.Models;
 using PelsaTix.Views;
 using MonkeyCache.FileStore;
@@ -122,7 +121,7 @@ namespace PelsaTix.ViewModels
         {
             // Removes the cache entry as well as the on-screen list, so the next OnAppearing also
             // finds no history.
-            Barrel.Current.Empty(keys: new string[] { "SearchHistory" });
+            Barrel.Current.Empty(key: new string[] { "SearchHistory" });
             SearchHistory.Clear();
             HasHistory = false;
         }

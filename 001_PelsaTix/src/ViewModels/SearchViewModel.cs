@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using com.LanvoTo.MobileAppService;
 using PelsaTix.Models;
 using PelsaTix.Resources;
+using TextResourcing = PelsaTix.Resources.TextResourcing;
 using PelsaTix.Views;
 using PelsaTix.Views.Help;
 using MvvmHelpers;
@@ -196,7 +197,7 @@ namespace PelsaTix.ViewModels
             var result = await popup.PopupClosedTask;
             if (result != null)
             {
-                if (result.Item1 == MultiItemSelectListViewModel.EnumOutputType.List)
+                if (result.Item1 == MultiItemSelectListViewModel.EnumOutputType.Ok)
                 {
                     if (result.Item2 != null)
                     {

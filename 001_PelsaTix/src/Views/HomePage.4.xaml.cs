@@ -9,6 +9,8 @@ namespace PelsaTix.Views
 	{
 		private sealed partial class RecentSearchTemplate
 		{
+			internal object[] parentValues;
+
 			internal object LoadDataTemplate()
 			{
 				// The local Padding value takes precedence over any padding set by the

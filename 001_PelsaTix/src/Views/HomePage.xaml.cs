@@ -28,6 +28,7 @@ namespace PelsaTix.Views
             InitializeComponent();
 
             BindingContext = _viewModel = new HomeViewModel();
+            BindableLayout.SetItemTemplate(recentSearches, new DataTemplate(new RecentSearchTemplate { parentValues = new object[] { this } }.LoadDataTemplate));
 
             #region Entry Fields Implementation
 

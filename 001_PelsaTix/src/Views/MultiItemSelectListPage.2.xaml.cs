@@ -9,7 +9,6 @@ using Xamarin.Essentials;
 
 namespace PelsaTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MultiItemSelectListPage : PopupPage
     {
         /// <summary>

@@ -12,7 +12,7 @@ namespace PelsaTix.Views
         /// </summary>
         private void InitializeComponent()
         {
-            SetBinding(TitleProperty, "Title");
+            this.SetBinding(TitleProperty, "Title");
             this.SetOnAppTheme(BackgroundColorProperty, FromResources("WindowBackgroundColor"), FromResources("WindowBackgroundColorDark"));
 
             var rootGrid = new Grid

@@ -8,8 +8,11 @@ namespace PelsaTix.Views
 {
     public partial class SearchHistoryPage : ContentPage
     {
-        private sealed partial class cl
+        private sealed partial class HistoryItemTemplate
         {
+            internal object[] parentValues;
+            internal SearchHistoryPage root;
+
             /// <summary>
             /// Builds one recent-search card per item, so the item is the binding context and
             /// page-level commands are reached through ViewModelBinding.

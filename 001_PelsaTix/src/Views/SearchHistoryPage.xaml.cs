@@ -1,5 +1,4 @@
 using System;
-using PelsaTix.Services;
 using PelsaTix.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;

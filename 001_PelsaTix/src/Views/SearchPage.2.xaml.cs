@@ -10,6 +10,9 @@ namespace PelsaTix.Views
 {
     public partial class SearchPage : ContentPage
     {
+        CustomEntryNoPad NewKeywords, NewJobTitle, NewLoc;
+        BoxView unfocusKwd, focusKwd, unfocusJobT, focusJobT, unfocusLoc, focusLoc;
+
         public SearchPage()
         {
             InitializeComponent();
@@ -65,18 +68,18 @@ namespace PelsaTix.Views
             titleLabel.SetBinding(Label.TextProperty, new Binding("Title"));
             clearButton.SetBinding(Button.CommandProperty, new Binding("ClearSearchCommand"));
 
-            kwdSection.SetBinding(IsVisibleProperty, new Binding("ShowKwdTxtbox"));
-            kwdLabel.SetBinding(IsVisibleProperty, new Binding("ShowKwdTxtbox"));
+            var kwdTap = new TapGestureRecognizer(); kwdTap.Tapped += FocusKeyword_Tapped; kwdLabel.GestureRecognizers.Add(kwdTap);
+            NewKeywords.Focused += NewKeywords_Focused; NewKeywords.Unfocused += NewKeywords_Unfocused;
             NewKeywords.SetBinding(Entry.IsVisibleProperty, new Binding("ShowKwdTxtbox"));
             NewKeywords.SetBinding(Entry.TextProperty, new Binding("Search.Keywords"));
 
-            jobTitleSection.SetBinding(IsVisibleProperty, new Binding("ShowJTitleTxtbox"));
-            jobTitleLabel.SetBinding(IsVisibleProperty, new Binding("ShowJTitleTxtbox"));
+            var jobTitleTap = new TapGestureRecognizer(); jobTitleTap.Tapped += FocusJobTitle_Tapped; jobTitleLabel.GestureRecognizers.Add(jobTitleTap);
+            NewJobTitle.Focused += NewJobTitle_Focused; NewJobTitle.Unfocused += NewJobTitle_Unfocused;
             NewJobTitle.SetBinding(Entry.IsVisibleProperty, new Binding("ShowJTitleTxtbox"));
             NewJobTitle.SetBinding(Entry.TextProperty, new Binding("Search.JobTitle"));
 
-            locSection.SetBinding(IsVisibleProperty, new Binding("ShowLocTxtbox"));
-            locLabel.SetBinding(IsVisibleProperty, new Binding("ShowLocTxtbox"));
+            var locTap = new TapGestureRecognizer(); locTap.Tapped += FocusLocation_Tapped; locLabel.GestureRecognizers.Add(locTap);
+            NewLoc.Focused += NewLoc_Focused; NewLoc.Unfocused += NewLoc_Unfocused;
             NewLoc.SetBinding(Entry.IsVisibleProperty, new Binding("ShowLocTxtbox"));
             NewLoc.SetBinding(Entry.TextProperty, new Binding("Search.Location"));
             locationButton.SetBinding(Button.CommandProperty, new Binding("GetLocationCommand"));
@@ -84,6 +87,7 @@ namespace PelsaTix.Views
             countryButton.SetBinding(Button.CommandProperty, new Binding("ChangeCountryCommand"));
             countryButton.SetBinding(Button.TextProperty, new Binding("CountryTxt"));
             searchOptions.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("SearchOptions"));
+            BindableLayout.SetItemTemplate(searchOptions, new DataTemplate(new cs { parentValues = new object[] { this } }.LoadDataTemplate));
             btnSearch.SetBinding(Button.CommandProperty, new Binding("SearchCommand"));
             #endregion
 

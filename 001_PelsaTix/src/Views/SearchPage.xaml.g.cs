@@ -9,6 +9,8 @@ namespace PelsaTix.Views
 	{
 		private sealed partial class cs
 		{
+			internal object[] parentValues;
+
 			internal object LoadDataTemplate()
 			{
 				var stackLayout = new StackLayout();

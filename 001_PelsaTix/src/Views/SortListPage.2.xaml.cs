@@ -6,13 +6,11 @@ using MvvmHelpers.Commands;
 using Rg.Plugins.Popup.Animations;
 using Rg.Plugins.Popup.Enums;
 using Rg.Plugins.Popup.Pages;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace PelsaTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SortListPage : PopupPage
     {
         /// <summary>
@@ -30,7 +28,7 @@ namespace PelsaTix.Views
             Resources.Add("LightRadioButtonColor", Color.FromRgb(243, 242, 241));
             Resources.Add("DarkRadioButtonColor", Color.FromRgb(155, 154, 153));
 
-            var themeRadioTemplate = new ControlTemplate(LoadThemeRadioTemplate);
+            var themeRadioTemplate = CreateSortOptionTemplate();
             Resources.Add("ThemeRadioTemplate", themeRadioTemplate);
 
             var radioButtonStyle = new Style(typeof(RadioButton));
@@ -134,7 +132,7 @@ namespace PelsaTix.Views
                 FlowDirection = FlowDirection.LeftToRight,
                 Spacing = 4,
                 IsSquare = false,
-                ItemTemplate = new DataTemplate(LoadDateItemTemplate)
+                ItemTemplate = new DataTemplate(new DateItemTemplate().LoadDataTemplate)
             };
             dateItemsLayout.SetBinding(RepeatableWrapLayout.ItemsSourceProperty, "DateItems");
             dateStack.Children.Add(dateItemsLayout);
@@ -153,7 +151,7 @@ namespace PelsaTix.Views
                 FlowDirection = FlowDirection.LeftToRight,
                 Spacing = 4,
                 IsSquare = false,
-                ItemTemplate = new DataTemplate(LoadNameItemTemplate)
+                ItemTemplate = new DataTemplate(new NameItemTemplate().LoadDataTemplate)
             };
             nameItemsLayout.SetBinding(RepeatableWrapLayout.ItemsSourceProperty, "NameItems");
             nameStack.Children.Add(nameItemsLayout);

@@ -9,11 +9,6 @@ namespace PelsaTix.Views
 {
 	public partial class SortListPage : PopupPage
 	{
-		public SortListPage ()
-		{
-			InitializeComponent ();
-		}
-
 		private static ControlTemplate CreateSortOptionTemplate ()
 		{
 			return new ControlTemplate (() =>

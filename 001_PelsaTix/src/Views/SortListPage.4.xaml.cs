@@ -1,8 +1,5 @@
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
-using Xamarin.CommunityToolkit.Extensions;
-using Xamarin.CommunityToolkit.Helpers;
-using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -11,19 +8,9 @@ using PelsaTix.ViewModels;
 
 namespace PelsaTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SortListPage : PopupPage
     {
-        public SortListPage()
-		{
-			if (Xamarin.Forms.Device.Idiom == TargetIdiom.Tablet)
-			{
-				this.SetValue(BackgroundColorProperty, en.LanvoTo.LTGreyBackgroundColor);
-			}
-			InitializeComponent();
-		}
-
-		private sealed class SortItemTemplate
+		private sealed class DateItemTemplate
 		{
 			internal object LoadDataTemplate()
 			{

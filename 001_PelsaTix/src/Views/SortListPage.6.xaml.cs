@@ -7,8 +7,10 @@ namespace PelsaTix.Views
 {
     public partial class SortListPage : PopupPage
     {
-        private sealed partial class SortItemTemplate
+        private sealed partial class NameItemTemplate
         {
+            internal object[] parentValues;
+
             internal object LoadDataTemplate()
             {
                 var layout = new StackLayout
