@@ -19,12 +19,16 @@ namespace PelsaTix.Helpers
         {
             // "Dark" forces dark, "Auto" follows the system, and any other stored value, including
             // "Light", falls through to the light palette. With nothing stored the default is
-            // "Auto".
+            // "Auto". For "Auto" the app theme is left unset, so RequestedTheme is the system's and
+            // its changes keep arriving.
+            if (Preferences.Get("Theme", "Auto") == "Auto")
+                Application.Current.UserAppTheme = OSAppTheme.Unspecified;
             if (Preferences.Get("Theme", "Auto") == "Dark" || (Preferences.Get("Theme", "Auto") == "Auto" && Application.Current.RequestedTheme == OSAppTheme.Dark))
             {
                 // UserAppTheme is set as well as the resources, so platform controls that read the
                 // app theme agree with the custom colours.
-                Application.Current.UserAppTheme = OSAppTheme.Dark;
+                if (Preferences.Get("Theme", "Auto") != "Auto")
+                    Application.Current.UserAppTheme = OSAppTheme.Dark;
                 Application.Current.Resources["ButtonTxt"] = "#FFFFFF";
                 Application.Current.Resources["InsightTxt"] = "#A8A8A8";
                 Application.Current.Resources["DrawerBackground"] = "#000000";
@@ -55,7 +59,8 @@ namespace PelsaTix.Helpers
             {
                 // Light is the fallback for every case that is not explicitly or automatically
                 // dark.
-                Application.Current.UserAppTheme = OSAppTheme.Light;
+                if (Preferences.Get("Theme", "Auto") != "Auto")
+                    Application.Current.UserAppTheme = OSAppTheme.Light;
                 Application.Current.Resources["ButtonTxt"] = "#303030";
                 Application.Current.Resources["InsightTxt"] = "#808080";
                 Application.Current.Resources["DrawerBackground"] = "#018CB0";

@@ -16,7 +16,6 @@ using Xamarin.Essentials;
 using com.lanvoto.SavedSearchService;
 using com.lanvoto.JobAppService;
 using PelsaTix.Helpers;
-using System.Drawing.Imaging;
 
 namespace PelsaTix.ViewModels
 {

@@ -1,7 +1,5 @@
 using PelsaTix.Helpers;
 using PelsaTix.Models;
-using PelsaTix.Services;
-using PelsaTix.Themes;
 using PelsaTix.Views;
 using PelsaTix.Views.Help;
 using MonkeyCache.FileStore;
@@ -160,12 +158,13 @@ namespace PelsaTix.ViewModels
         {
             var popup = new CountrySelectPage();
             await PopupNavigation.Instance.PushAsync(popup);
-            // Waits until the popup closes. Any outcome other than Result, or a missing country,
+            // Waits until the popup closes. Any outcome other than Ok, or a missing country,
             // leaves the setting unchanged.
             var result = await popup.PopupClosedTask;
-            if (result != null && result.Item1 == CountrySelectViewModel.EnumOutputType.Result && result.Item2 != null)
+            if (result != null && result.Item1 == CountrySelectViewModel.EnumOutputType.Ok && result.Item2 != null)
             {
-                // Stores the three-letter country code with a zero expiry.
+                // Stores the country name and three-letter code with a zero expiry.
+                Barrel.Current.Add(key: "countryName", data: result.Item2.CountryName, expireIn: TimeSpan.Zero);
                 Barrel.Current.Add(key: "countryCode", data: result.Item2.CountryCode3, expireIn: TimeSpan.Zero);
                 Popup.StartPopup("Your search country has been changed to '" + result.Item2.CountryName + "'");
             }

@@ -1,7 +1,6 @@
 using PelsaTix.Helpers;
 using PelsaTix.Models;
 using PelsaTix.Resources.TextResourcing;
-using PelsaTix.ViewModels.ViewHelpers;
 using MonkeyCache.FileStore;
 using MvvmHelpers.Commands;
 using System;

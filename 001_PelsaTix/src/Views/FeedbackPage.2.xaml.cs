@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace PelsaTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FeedbackPage : ContentPage
     {
         private CustomEntryNoPad Email;
@@ -17,11 +16,6 @@ namespace PelsaTix.Views
         private CustomEditor Detail;
         private BoxView unfocusDetail;
         private BoxView focusDetail;
-
-        public FeedbackPage()
-        {
-            InitializeComponent();
-        }
 
         /// <summary>
         /// Resources is replaced with the page dictionary before any GetStaticResource call, so
@@ -190,7 +184,7 @@ namespace PelsaTix.Views
             var emailErrorStack = new StackLayout { Margin = new Thickness(0, 5) };
             emailErrorStack.SetBinding(IsVisibleProperty, new Binding("LoggedIn", converter: invertBool));
 
-            var emailErrorLabel = CreateErrorLabel(Help.invalidEmail);
+            var emailErrorLabel = CreateErrorLabel(PelsaTix.Resources.TextResourcing.Help.invalidEmail);
             emailErrorLabel.SetBinding(IsVisibleProperty, new Binding("EmailValid", converter: invertBool));
             emailErrorStack.Children.Add(emailErrorLabel);
             formStack.Children.Add(emailErrorStack);
@@ -269,7 +263,7 @@ namespace PelsaTix.Views
             formStack.Children.Add(detailFrame);
 
             var detailErrorStack = new StackLayout();
-            var detailErrorLabel = CreateErrorLabel(Help.emptyMsg);
+            var detailErrorLabel = CreateErrorLabel(PelsaTix.Resources.TextResourcing.Help.emptyMsg);
             detailErrorLabel.SetBinding(IsVisibleProperty, new Binding("ValidMsg", converter: invertBool));
             detailErrorStack.Children.Add(detailErrorLabel);
             formStack.Children.Add(detailErrorStack);
@@ -293,7 +287,7 @@ namespace PelsaTix.Views
             successGrid.SetBinding(IsVisibleProperty, "Success");
             successGrid.Children.Add(new Label
             {
-                Text = Help.successFeedback,
+                Text = PelsaTix.Resources.TextResourcing.Help.successFeedback,
                 FontSize = 17,
                 FontFamily = "OpenSansSemiBold",
                 TextColor = Color.White,

@@ -1,0 +1,9 @@
+namespace PelsaTix.Helpers
+{
+    public enum TheThemeSetting
+    {
+        System,
+        Light,
+        Dark
+    }
+}
