@@ -635,9 +635,9 @@ namespace PelsaTix.ViewModels
             List<Models.SearchListModel> returnList = new List<Models.SearchListModel>();
 
             var result = await popup.PopupClosedTask; // await for result
-            // Results are kept only when the popup closes with Cancel and a list. Every other
+            // Results are kept only when the popup closes with Ok and a list. Every other
             // outcome returns an empty list, and SortOptions then changes nothing.
-            if (result != null && result.Item1 == MultiItemSelectListViewModel.EnumOutputType.Cancel && result.Item2 != null)
+            if (result != null && result.Item1 == MultiItemSelectListViewModel.EnumOutputType.Ok && result.Item2 != null)
             {
                 returnList = result.Item2;
             }
@@ -1154,7 +1154,7 @@ namespace PelsaTix.ViewModels
 
         /// <summary>
         /// The popup gets a copy of the list, but the items are the same objects. Results come back
-        /// only on Cancel with a list; otherwise an empty list is returned.
+        /// only on Ok with a list; otherwise an empty list is returned.
         /// </summary>
         private async Task<List<Models.SelectableItem>> PopupOptions(string title, ObservableCollection<Models.SelectableItem> list, ItemSelectListViewModel.EnumInputType type)
         {
@@ -1165,7 +1165,7 @@ namespace PelsaTix.ViewModels
             List<Models.SelectableItem> returnList = new List<Models.SelectableItem>();
 
             var result = await popup.PopupClosedTask; // await for result
-            if (result != null && result.Item1 == ItemSelectListViewModel.EnumOutputType.Cancel && result.Item2 != null)
+            if (result != null && result.Item1 == ItemSelectListViewModel.EnumOutputType.Ok && result.Item2 != null)
             {
                 returnList = result.Item2;
             }

@@ -728,7 +728,7 @@ namespace PelsaTix.ViewModels
 
         /// <summary>
         /// Builds a fresh set of lists for the popup, without the email alert list, and waits until
-        /// it closes. Only a Fill result with a list is returned. Any other outcome gives an empty
+        /// it closes. Only an Ok result with a list is returned. Any other outcome gives an empty
         /// list, and SortOptions then changes nothing.
         /// </summary>
         private async Task<List<SearchListModel>> PopupOptions(string toSelect)
@@ -768,7 +768,7 @@ namespace PelsaTix.ViewModels
             //wait for popup to close
             var result = await popup.PopupClosedTask;
 
-            if (result != null && result.Item1 == MultiItemSelectListViewModel.EnumOutputType.Fill)
+            if (result != null && result.Item1 == MultiItemSelectListViewModel.EnumOutputType.Ok)
                 if (result.Item2 != null)
                     returnList = result.Item2;
 

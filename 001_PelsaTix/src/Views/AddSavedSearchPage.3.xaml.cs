@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace PelsaTix.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class AddSavedSearchPage : ContentPage
 	{
 		private DataTemplate CreateSearchOptionTemplate()

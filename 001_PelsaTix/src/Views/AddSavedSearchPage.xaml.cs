@@ -16,6 +16,7 @@ namespace PelsaTix.Views
         public AddSavedSearchPage(SearchModel model)
         {
             InitializeComponent();
+            BindableLayout.SetItemTemplate(SearchOptionList, CreateSearchOptionTemplate());
             BindingContext = _viewModel = new AddSavedSearchViewModel(model);
             NewSearchName.Completed += (sender, e) =>
             {
@@ -196,7 +197,7 @@ namespace PelsaTix.Views
                 titleGrid.VerticalOptions = LayoutOptions.Center;
             }
             // Throws if the "HeaderTitle" style is missing from the application resources.
-            titleGrid.Children.Add(new Label { Text = _viewModel.Title, VerticalOptions = LayoutOptions.Center, VerticalTextAlignment = TextAlignment.Center, Style = (Style)Application.Current.Resources["HeaderTitle"] }, 0, 0);
+            titleGrid.Children.Add(new Label { Text = _viewModel.Title, VerticalOptions = LayoutOptions.Center, VerticalTextAlignment = TextAlignment.Center, Style = (Style)Xamarin.Forms.Application.Current.Resources["HeaderTitle"] }, 0, 0);
 
             Shell.SetTitleView(this, titleGrid);
         }

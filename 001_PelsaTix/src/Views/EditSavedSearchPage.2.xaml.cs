@@ -11,7 +11,6 @@ using Xamarin.Forms.Xaml;
 
 namespace PelsaTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EditSavedSearchPage : ContentPage
     {
         public EditSavedSearchPage()

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace PelsaTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EditSavedSearchPage : ContentPage
     {
         private DataTemplate CreateSearchOptionTemplate()

@@ -15,6 +15,7 @@ namespace PelsaTix.Views
         public EditSavedSearchPage(string id)
         {
             InitializeComponent();
+            BindableLayout.SetItemTemplate(SearchOptionGroup, CreateSearchOptionTemplate());
 
             // The view model is kept in a field so the tap and focus handlers can toggle its
             // visibility flags.

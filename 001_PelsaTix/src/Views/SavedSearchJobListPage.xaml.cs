@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace PelsaTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SavedSearchJobListPage : ContentPage
 	{
 		/// <summary>

@@ -415,7 +415,7 @@ namespace PelsaTix.Views
             notifSearchesList.EmptyView = notifEmptyGrid;
 
             var notifSearchesTemplate = new DataTemplate();
-            var notifSearchesTemplateLoader = new NotifSearchItemTemplate
+            var notifSearchesTemplateLoader = new SavedSearchItemTemplate
             {
                 parentValues = new object[] { notifSearchesTemplate, notifSearchesList, notifSearchesStack, listsStack, contentGrid, pageGrid, this },
                 root = this
