@@ -159,6 +159,7 @@ namespace PelsaTix.Views {
                 swipeView.Content = grid;
                 card.Content = swipeView;
                 root.Children.Add(card);
+                root.Children.Add(MultiSelectCard());
                 return root;
             }
 

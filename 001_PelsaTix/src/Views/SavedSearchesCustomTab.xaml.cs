@@ -13,6 +13,7 @@ namespace PelsaTix.Views
         public SavedSearchesCustomTab(bool showNormal)
         {
             InitializeComponent();
+            AddMultiSelectBar();
             BindingContext = _viewModel = new SavedSearchesViewModel(showNormal);
         }
 
