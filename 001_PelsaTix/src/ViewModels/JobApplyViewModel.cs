@@ -213,6 +213,8 @@ namespace PelsaTix.ViewModels
             QuestionCommand = new AsyncCommand<QuestionModel>(OnQuestionClicked);
             ReqQuestionCommand = new AsyncCommand<QuestionModel>(OnReqQuestionClicked);
             OpQuestionCommand = new AsyncCommand<QuestionModel>(OnOpQuestionClicked);
+            NoAnswersReqQsCommand = new AsyncCommand(NoAnswersReqQsClick);
+            NoAnswersOpQsCommand = new AsyncCommand(NoAnswersOpQsClick);
 
             Title = "Job Application";
             HasCV = true;
@@ -232,6 +234,14 @@ namespace PelsaTix.ViewModels
             else
             {
                 ReqQsAnswered = ValidateQs(true);
+            }
+
+            foreach (QuestionModel qs in JobApp.ReqQuestions)
+            {
+                if (!string.IsNullOrEmpty(qs.CurrentAnswer))
+                {
+                    HasReqAnswer = true;
+                }
             }
 
             foreach (QuestionModel qs in JobApp.OpQuestions)
