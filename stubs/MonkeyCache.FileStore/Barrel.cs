@@ -20,6 +20,7 @@ namespace MonkeyCache.FileStore
     public class Barrel : IBarrel
     {
         static readonly object gate = new object();
+        static readonly JsonSerializerSettings settings = new JsonSerializerSettings { DateParseHandling = DateParseHandling.None };
 
         public static string ApplicationId { get; set; }
 
@@ -44,7 +45,7 @@ namespace MonkeyCache.FileStore
             lock (gate)
             {
                 var path = PathOf(key);
-                return File.Exists(path) ? JsonConvert.DeserializeObject<T>(File.ReadAllLines(path)[1]) : default;
+                return File.Exists(path) ? JsonConvert.DeserializeObject<T>(File.ReadAllLines(path)[1], settings) : default;
             }
         }
 
