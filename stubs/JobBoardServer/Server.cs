@@ -47,7 +47,7 @@ namespace JobBoardServer
                     ctx.Response.StatusCode = f.Status;
                     return;
                 }
-                catch (SerializationException)
+                catch (Exception e) when (e is SerializationException || e is System.Xml.XmlException)
                 {
                     ctx.Response.StatusCode = 400;
                     return;
@@ -268,7 +268,8 @@ namespace JobBoardServer
             var split = StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries;
             var words = (q.KeywordQuery ?? "").Split(' ', split);
             var role = (q.RoleQuery ?? "").Split(' ', split);
-            var countries = (q.Countries ?? "").Split('|', split);
+            // Codes of countries the board does not serve (such as an invariant region's) filter nothing.
+            var countries = (q.Countries ?? "").Split('|', split).Where(k => c.S.Lists.Countries.Any(n => string.Equals(n.CountryCode3, k, StringComparison.OrdinalIgnoreCase))).ToArray();
             var markets = (q.MarketList ?? "").Split('|', split);
             var types = (q.JobType ?? "").Split('|', split).Where(t => t != "0").ToArray();
             var location = (q.LocationQuery ?? "").Trim();
