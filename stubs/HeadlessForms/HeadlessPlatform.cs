@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using Rg.Plugins.Popup.Events;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -62,6 +64,8 @@ namespace HeadlessForms
                 var answer = PromptAnswer;
                 Post(() => prompt.SetResult(answer));
             });
+            PopupNavigation.Instance.Pushed -= PopupPushed;
+            PopupNavigation.Instance.Pushed += PopupPushed;
         }
 
         // What the platform's renderers do for the app: show its MainPage now and whenever it changes, and each modal.
@@ -132,12 +136,8 @@ namespace HeadlessForms
             page.SendAppearing();
         }
 
-        // A popup shown by the popup plug-in.
-        public static void ShowPopup(Page page)
-        {
-            page.IsPlatformEnabled = true;
-            Print(page);
-        }
+        // A popup shown by the popup plug-in (which enables it and sends its Appearing).
+        static void PopupPushed(object sender, PopupNavigationEventArgs e) => Print(e.Page);
 
         static void Print(Page page)
         {
