@@ -1,12 +1,16 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using HeadlessForms;
 using JobBoardServer;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using PelsaTix.Droid;
+using Plugin.FirebasePushNotification;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
 
@@ -16,7 +20,9 @@ namespace PelsaTix.Tests
 {
     /// <summary>
     /// What each test starts from: a fresh data folder (PELSATIX_DATA), the Forms statics reset, and the
-    /// job board server on a free loopback port with PELSATIX_SERVICES pointing at it. Start() starts the
+    /// job board server on a free loopback port with PELSATIX_SERVICES pointing at it, and the device
+    /// stand-ins as a fresh device has them (no popups, Internet, nothing picked or opened, no listeners
+    /// left from an earlier test's app). Start() starts the
     /// app through the start's own MainActivity.Start. Tests are synchronous: Run, WaitFor and Pump run
     /// the app's main loop on the test's thread.
     /// </summary>
@@ -30,6 +36,14 @@ namespace PelsaTix.Tests
 
         protected AppTest()
         {
+            while (PopupNavigation.Instance.PopupStack.Count > 0)
+                PopupNavigation.Instance.PopAsync(false);
+            Connectivity.SetNetworkAccess(NetworkAccess.Internet);
+            FilePicker.SetPickedFile(null);
+            Browser.Opened.Clear();
+            const BindingFlags events = BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
+            typeof(Connectivity).GetField(nameof(Connectivity.ConnectivityChanged), events).SetValue(null, null);
+            CrossFirebasePushNotification.Current.GetType().GetField(nameof(IFirebasePushNotification.OnTokenRefresh), events).SetValue(CrossFirebasePushNotification.Current, null);
             Directory.CreateDirectory(DataFolder);
             Environment.SetEnvironmentVariable("PELSATIX_DATA", DataFolder);
             HeadlessPlatform.Reset();
