@@ -56,7 +56,7 @@ namespace JobBoardServer
                 if (reply != null)
                 {
                     var ms = new MemoryStream();
-                    new DataContractSerializer(reply.GetType()).WriteObject(ms, reply);
+                    new DataContractSerializer(reply as Type ?? reply.GetType()).WriteObject(ms, reply is Type ? null : reply);
                     await ctx.Response.Body.WriteAsync(ms.ToArray());
                 }
             });
@@ -123,7 +123,8 @@ namespace JobBoardServer
 
             ["JobSearchService/Search"] = c => Search(c, c.Read<JobSearchQuery>()),
 
-            ["JobService/Get"] = c => JobOut(c, FindJob(c, c.Q("id")), true),
+            // A job no longer advertised: a nil Job, as the service writes a null answer.
+            ["JobService/Get"] = c => c.S.Jobs.FirstOrDefault(j => j.JobID == c.Q("id")) is Job job ? JobOut(c, job, true) : typeof(Job),
             ["JobService/Send"] = c => Mail(c, c.Q("recipient"), c.User),
             ["JobService/SendAuth"] = c => Mail(c, c.Account(), c.Account()),
 

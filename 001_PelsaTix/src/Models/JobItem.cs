@@ -90,7 +90,7 @@ namespace PelsaTix.Models
             Location = fj.Location;
             Salary = fj.Salary;
             AlreadyApplied = fj.AlreadyApplied;
-            JobType = Resources.TextResourcing.Mobile.ResourceManager.GetString("jobtype_" + fj.JobType.ToLower());
+            JobType = fj.JobType;
             ShowImg = false;
             if (!string.IsNullOrEmpty(fj.Img))
             {
