@@ -1,5 +1,13 @@
+using System;
+using System.Globalization;
 using System.Linq;
+using MonkeyCache.FileStore;
+using PelsaTix.ViewModels;
 using PelsaTix.Views;
+using Plugin.FirebasePushNotification;
+using Rg.Plugins.Popup.Pages;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
 
@@ -7,6 +15,27 @@ namespace PelsaTix.Tests
 {
     public class StartupTests : AppTest
     {
+        public StartupTests()
+        {
+            while (PopupNavigation.Instance.PopupStack.Count > 0)
+                PopupNavigation.Instance.PopAsync();
+        }
+
+        // The text of a Popup.StartPopup message on the popup stack.
+        static bool PopupShows(string message) => PopupNavigation.Instance.PopupStack
+            .Any(p => p.Content is Frame f && f.Content is Label l && l.Text == message);
+
+        // The saved search's job list is on top with its jobs loaded.
+        bool JobListShown() => Shell?.CurrentPage is SavedSearchJobListPage page
+            && ((SavedSearchesJobListViewModel)page.BindingContext).HasResults;
+
+        void SignIn()
+        {
+            var login = new LoginViewModel { Email = "user@example.com", Password = "Secret1!" };
+            Run(() => login.LoginCommand.ExecuteAsync());
+            Assert.Equal("true", Barrel.Current.Get<string>("LogStatus"));
+        }
+
         [Fact]
         public void Start_ShowsHomePageUnderSearchAndConnectPageUnderActivity()
         {
@@ -15,6 +44,116 @@ namespace PelsaTix.Tests
 
             Shell.CurrentItem.CurrentItem = Shell.CurrentItem.Items.Single(tab => tab.Title == "Activity");
             Assert.True(WaitFor(() => Shell.CurrentPage is ConnectPage));
+        }
+
+        [Fact]
+        public void Start_SupportedWithMessage_ShowsTheMessage()
+        {
+            Store.Settings.LatestVersion = "99.0";
+            Start();
+            Assert.True(WaitFor(() => PopupShows(Store.Settings.UpdateMessage)));
+            Assert.IsType<AppShell>(App.MainPage);
+        }
+
+        [Fact]
+        public void Start_Unsupported_ShowsUnsupportedViewWithTheServersMessage()
+        {
+            Store.LowestVersion = "99.0";
+            Start();
+            var view = Assert.IsType<UnsupportedView>(App.MainPage);
+            Assert.Equal(Store.Settings.UnsupportedMessage, view.FindByName<Label>("Label").Text);
+        }
+
+        [Fact]
+        public void Start_NoServer_OpensTheSearchTab()
+        {
+            Environment.SetEnvironmentVariable("PELSATIX_SERVICES", "http://127.0.0.1:9");
+            Start();
+            Assert.True(WaitFor(() => Shell?.CurrentPage is HomePage));
+        }
+
+        [Fact]
+        public void FirstRun_StoresTheCountryOfTheRegion()
+        {
+            Start();
+            Assert.Equal(RegionInfo.CurrentRegion.ThreeLetterISORegionName, Barrel.Current.Get<string>("countryCode"));
+            Assert.Equal(RegionInfo.CurrentRegion.DisplayName, Barrel.Current.Get<string>("countryName"));
+        }
+
+        [Fact]
+        public void PushToken_IsRegisteredAfterFiveSeconds_AndAgainWhenRefreshed()
+        {
+            Start();
+            Assert.True(WaitFor(() => Store.PushTokens.Values.Any(r => r.Token == CrossFirebasePushNotification.Current.Token)));
+
+            CrossFirebasePushNotification.RefreshToken();
+            Assert.True(WaitFor(() => Store.PushTokens.Values.Any(r => r.Token == CrossFirebasePushNotification.Current.Token)));
+        }
+
+        [Fact]
+        public void PushToken_SignedIn_IsRegisteredForTheAccount()
+        {
+            Start();
+            SignIn();
+            Preferences.Set("PushDeviceToken", "old");
+            CrossFirebasePushNotification.RefreshToken();
+            Assert.True(WaitFor(() => Store.PushTokens.Values.Any(r => r.Token == CrossFirebasePushNotification.Current.Token && r.Email == "user@example.com")));
+        }
+
+        [Fact]
+        public void Home_ShowsTheAppMessage()
+        {
+            Start();
+            Assert.True(WaitFor(() => PopupNavigation.Instance.PopupStack.OfType<DisplayMessagePage>().Any()));
+            var message = (DisplayMessageViewModel)PopupNavigation.Instance.PopupStack.OfType<DisplayMessagePage>().Single().BindingContext;
+            Assert.Equal(Store.Settings.Message.Title, message.MsgTitle);
+            Assert.Equal(Store.Settings.Message.Detail, message.Message);
+        }
+
+        [Fact]
+        public void SavedSearchId_AtStart_OpensItsJobList()
+        {
+            Start();
+            SignIn();
+            Start("ss1001");
+            Assert.True(WaitFor(JobListShown));
+        }
+
+        [Fact]
+        public void TappedNotification_SignedIn_OpensTheSavedSearchsJobList()
+        {
+            Start();
+            SignIn();
+            MessagingCenter.Send<object, string>(this, "Notif", "ss1001");
+            Assert.True(WaitFor(JobListShown));
+        }
+
+        [Fact]
+        public void ReceivedNotification_ShowsIt_AndATapOpensTheJobList()
+        {
+            Start();
+            SignIn();
+            MessagingCenter.Send<object, string[]>(this, "NotifOpen", new[] { "New jobs", "3 new jobs match Developer jobs", "ss1001" });
+            Assert.True(WaitFor(() => PopupNavigation.Instance.PopupStack.OfType<FauxNotificationPage>().Any()));
+            var notification = PopupNavigation.Instance.PopupStack.OfType<FauxNotificationPage>().Single();
+            ((FauxNotificationViewModel)notification.BindingContext).YesCommand.Execute(null);
+            Assert.True(WaitFor(JobListShown));
+        }
+
+        [Fact]
+        public void DeepLink_OpensTheJobOfItsQuery()
+        {
+            Start();
+            var id = Store.Jobs.First().JobID;
+            App.SendOnAppLinkRequestRecieved(new Uri("https://lanvotoandroidapp/job?" + id));
+            Assert.True(WaitFor(() => Shell?.CurrentPage is JobDetailPage));
+        }
+
+        [Fact]
+        public void BadSavedSearchId_ShowsTheFailurePopup()
+        {
+            Start("nosuchsearch");
+            Assert.True(WaitFor(() => PopupShows("Failed to get Saved Search. Please check that you're logged in.")));
         }
     }
 }

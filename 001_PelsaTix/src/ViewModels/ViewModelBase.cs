@@ -437,6 +437,9 @@ namespace PelsaTix.ViewModels
         // Deserialize ListData
         public ConfigData DeserializeDataList(string xml)
         {
+            // Nothing cached (no reply from DataLists) means no configuration.
+            if (string.IsNullOrWhiteSpace(xml))
+                return null;
             using (MemoryStream memoryStream = new MemoryStream(new UTF8Encoding().GetBytes(xml)))
             {
                 DataContractSerializer serializer = new DataContractSerializer(typeof(ConfigData));
