@@ -5,7 +5,6 @@ using MonkeyCache.FileStore;
 using PelsaTix.ViewModels;
 using PelsaTix.Views;
 using Plugin.FirebasePushNotification;
-using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -15,12 +14,6 @@ namespace PelsaTix.Tests
 {
     public class StartupTests : AppTest
     {
-        public StartupTests()
-        {
-            while (PopupNavigation.Instance.PopupStack.Count > 0)
-                PopupNavigation.Instance.PopAsync();
-        }
-
         // The text of a Popup.StartPopup message on the popup stack.
         static bool PopupShows(string message) => PopupNavigation.Instance.PopupStack
             .Any(p => p.Content is Frame f && f.Content is Label l && l.Text == message);
