@@ -7,10 +7,10 @@ namespace FFImageLoading.Forms
 {
     public class CachedImage : Image
     {
-        public new static readonly BindableProperty SourceProperty = Image.SourceProperty;
+        public new static readonly BindableProperty SourceProperty = BindableProperty.Create(nameof(Source), typeof(ImageSource), typeof(CachedImage));
 
         [TypeConverter(typeof(ImageSourceConverter))]
-        public new ImageSource Source { get => base.Source; set => base.Source = value; }
+        public new ImageSource Source { get => (ImageSource)GetValue(SourceProperty); set => SetValue(SourceProperty, value); }
     }
 
     public class ImageSourceConverter : TypeConverter
