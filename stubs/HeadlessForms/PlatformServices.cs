@@ -58,7 +58,7 @@ namespace HeadlessForms
 
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => Http.GetStreamAsync(uri, cancellationToken);
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("No isolated storage on the headless platform.");
+        public IIsolatedStorageFile GetUserStoreForApplication() => new IsolatedStorageFile();
 
         public void OpenUriAction(Uri uri) => HeadlessPlatform.Print("[open] " + uri);
 
@@ -67,6 +67,26 @@ namespace HeadlessForms
         public void QuitApplication() => Environment.Exit(0);
 
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(Size.Zero);
+    }
+
+    // The app's file store (Forms keeps its image cache there): a folder under the data folder.
+    class IsolatedStorageFile : IIsolatedStorageFile
+    {
+        static string PathOf(string path) => Path.Combine(Environment.GetEnvironmentVariable("PELSATIX_DATA")
+            ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PelsaTix"), "IsolatedStorage", path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(PathOf(path)));
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(PathOf(path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(PathOf(path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(PathOf(path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.None);
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+            Task.FromResult<Stream>(new FileStream(PathOf(path), mode, access, share));
     }
 
     // Animations end at once: the ticker tells Forms no system animations run.
