@@ -114,7 +114,11 @@ namespace HeadlessForms
             if (page is NavigationPage navigation)
             {
                 navigation.Pushed += (s, e) => Appear(e.Page, navigation);
-                navigation.Popped += (s, e) => navigation.CurrentPage.SendAppearing();
+                navigation.Popped += (s, e) =>
+                {
+                    e.Page.SendDisappearing();
+                    navigation.CurrentPage.SendAppearing();
+                };
             }
             page.SendAppearing();
         }
