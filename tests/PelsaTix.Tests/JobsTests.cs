@@ -111,9 +111,14 @@ namespace PelsaTix.Tests
             return Returned(form);
         }
 
-        void TapStar(JobDetailPage detail, string handler) =>
-            Run(() => (System.Threading.Tasks.Task)typeof(JobDetailPage).GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .Invoke(detail, new object[] { null, EventArgs.Empty }) ?? System.Threading.Tasks.Task.Delay(50));
+        static IEnumerable<Element> Tree(Element e) => new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(Tree));
+
+        // The star on the advert: while off, a tap saves the job; while on, a tap unsaves it.
+        static void TapStar(JobDetailPage detail)
+        {
+            var star = Tree(detail).OfType<View>().First(v => v.IsVisible && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any());
+            star.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(star);
+        }
 
         [Fact]
         public void JobDetail_FromALink_ShowsTheAdvert()
@@ -135,12 +140,12 @@ namespace PelsaTix.Tests
             var detail = OpenJob("100103");
             var vm = (JobDetailViewModel)detail.BindingContext;
 
-            TapStar(detail, "TapSave");
+            TapStar(detail);
             Assert.True(vm.IsSaved);
             Assert.Contains("Contract", Barrel.Current.Get<string>("SavedJobs"));
-            Assert.Contains("Saved", Toasts);
+            Assert.True(WaitFor(() => Toasts.Contains("Saved")));
 
-            TapStar(detail, "TapUnSave");
+            TapStar(detail);
             Assert.False(vm.IsSaved);
             Assert.DoesNotContain("100103", Barrel.Current.Get<string>("SavedJobs"));
         }
@@ -150,7 +155,7 @@ namespace PelsaTix.Tests
         {
             foreach (var id in new[] { "100101", "100102", "100103" })
             {
-                TapStar(OpenJob(id), "TapSave");
+                TapStar(OpenJob(id));
                 Pump(20);
             }
             Run(ActivityTab().SavedJobsCommand.ExecuteAsync);
@@ -271,7 +276,7 @@ namespace PelsaTix.Tests
         [Fact]
         public void JobNoLongerAdvertised_ShowsNotAvailableAndLeavesSavedJobs()
         {
-            TapStar(OpenJob("100102"), "TapSave");
+            TapStar(OpenJob("100102"));
             Store.Jobs.RemoveAll(j => j.JobID == "100102");
             Barrel.Current.Empty(key: "100102");
 
@@ -285,8 +290,8 @@ namespace PelsaTix.Tests
         [Fact]
         public void SavedJobs_DropsJobsPostedMoreThanNineDaysAgo()
         {
-            TapStar(OpenJob("100109"), "TapSave");
-            TapStar(OpenJob("100504"), "TapSave");
+            TapStar(OpenJob("100109"));
+            TapStar(OpenJob("100504"));
 
             Run(ActivityTab().SavedJobsCommand.ExecuteAsync);
             var vm = (SavedJobsViewModel)Page<SavedJobsPage>().BindingContext;
