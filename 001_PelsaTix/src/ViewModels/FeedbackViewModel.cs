@@ -139,18 +139,16 @@ namespace PelsaTix.ViewModels
             item.VersionInfo = $"{DeviceInfo.Platform.ToString()}{DeviceInfo.VersionString}";
             item.FeedbackDetails = msg;
 
-            // Success is set as soon as the send call returns, whatever the server replied,
-            // because both send methods swallow network failures.
+            // Success is set only when the server answered; both send methods swallow network
+            // failures.
             if (LoggedIn)
             {
-                FeedbackAuth(item);
-                Success = true;
+                Success = FeedbackAuth(item);
             }
             else if (IsEmailValid(Email))
             {
                 item.FeedbackEmail = Email;
-                Feedback(item);
-                Success = true;
+                Success = Feedback(item);
             }
         }
 
@@ -158,7 +156,7 @@ namespace PelsaTix.ViewModels
         /// The x-jsauth header is "hash+salt:authToken", where hash is Base64(SHA-256(sessionID +
         /// salt)). The same salt is appended after the hash so the server can recompute it.
         /// </summary>
-        public void FeedbackAuth(AppFeedback item)
+        public bool FeedbackAuth(AppFeedback item)
         {
             string strHashData = null;
             string sessionId = Preferences.Get("sessionID", string.Empty);
@@ -227,9 +225,10 @@ namespace PelsaTix.ViewModels
             }
             // IsBusy is cleared here, even though it was never set in this flow.
             IsBusy = false;
+            return responseFeedback != null;
         }
 
-        public void Feedback(AppFeedback item)
+        public bool Feedback(AppFeedback item)
         {
             string responseObj = null;
             string payload = null;
@@ -268,6 +267,7 @@ namespace PelsaTix.ViewModels
                 System.Console.WriteLine("");
             }
             IsBusy = false;
+            return responseObj != null;
         }
 
         public bool IsEmailValid(string email)
