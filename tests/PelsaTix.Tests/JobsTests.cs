@@ -217,6 +217,11 @@ namespace PelsaTix.Tests
             var detail = OpenJob("100101");
             var form = AnswerRequired(OpenForm(detail), "guest@example.net");
             Assert.True(form.HasReqAnswer && form.ReqQsAnswered);
+            Run(form.NoAnswersOpQsCommand.ExecuteAsync);
+            var optional = Page<AnswerQuestionPage>();
+            optional.FindByName<Editor>("Detail").Text = "I like .NET";
+            Run(((AnswerQuestionViewModel)optional.BindingContext).SaveCommand.ExecuteAsync);
+            form = Returned(form);
             var file = PickFile("My CV.pdf", 3000);
             Run(OpenCVs(form).UploadCVCommand.ExecuteAsync);
             form = Returned(form);
@@ -226,7 +231,7 @@ namespace PelsaTix.Tests
 
             var app = Assert.Single(Store.Applications);
             Assert.Null(app.Email);
-            Assert.Equal("Q0001=Yes Q0002=1 month Q0006=guest@example.net", string.Join(" ", app.Post.Answers.Select(a => a.Code + "=" + a.Text)));
+            Assert.Equal("Q0001=Yes Q0002=1 month Q0006=guest@example.net Q0003=I like .NET", string.Join(" ", app.Post.Answers.Select(a => a.Code + "=" + a.Text)));
             Assert.Equal("My CV.pdf", app.Post.CV.Filename);
             Assert.Equal(File.ReadAllBytes(file), Convert.FromBase64String(app.Post.CV.Base64Content));
             Assert.Same(detail, Page<JobDetailPage>());
