@@ -65,7 +65,13 @@ namespace Xamarin.Essentials
 
     public static class MainThread
     {
-        public static void BeginInvokeOnMainThread(Action action) => Xamarin.Forms.Device.BeginInvokeOnMainThread(action);
+        public static void BeginInvokeOnMainThread(Action action)
+        {
+            if (Xamarin.Forms.Device.IsInvokeRequired)
+                Xamarin.Forms.Device.BeginInvokeOnMainThread(action);
+            else
+                action();
+        }
     }
 
     public static class Permissions
