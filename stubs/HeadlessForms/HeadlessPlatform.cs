@@ -92,6 +92,8 @@ namespace HeadlessForms
                 Page last = null;
                 void ShowCurrent()
                 {
+                    if (Application.Current?.MainPage != shell)
+                        return;
                     CreateContent(shell);
                     var current = shell.CurrentPage;
                     if (current == null || current == last)
