@@ -3,6 +3,8 @@ using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using HeadlessForms;
+using PelsaTix.Resources.Custom;
+using Xamarin.Forms;
 
 namespace PelsaTix.Droid
 {
@@ -34,6 +36,7 @@ namespace PelsaTix.Droid
         public static App Start(string ssID)
         {
             HeadlessPlatform.Init();
+            DependencyService.Register<ICrossAutoFillManager, AutoFillManager>();
             services = new Uri(Environment.GetEnvironmentVariable("PELSATIX_SERVICES") ?? "http://127.0.0.1:5080");
             foreach (var host in ServiceHosts)
                 WebRequest.RegisterPrefix("https://" + host + "/", new ServiceRequestCreator());
