@@ -1,9 +1,12 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using MonkeyCache.FileStore;
 using PelsaTix.Models;
 using PelsaTix.ViewModels;
 using PelsaTix.Views;
+using PelsaTix.Views.Help;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xunit;
 
@@ -18,19 +21,34 @@ namespace PelsaTix.Tests
             CultureInfo.CurrentCulture.ClearCachedData();
         }
 
+        // The jobs a search of the country finds with the default "posted in the last 7 days".
+        System.Collections.Generic.IEnumerable<JobBoardServer.Job> Recent(string country) => Store.Jobs.Where(j => j.CountryCode == country && j.PostedHoursAgo <= 7 * 24);
+
         HomePage Home()
         {
-            Start();
+            if (App == null)
+                Start();
             Assert.True(WaitFor(() => Shell?.CurrentPage is HomePage));
             return (HomePage)Shell.CurrentPage;
         }
 
-        static void Tap(View view) => ((TapGestureRecognizer)view.GestureRecognizers[0]).SendTapped(view);
+        T Showing<T>() where T : Page
+        {
+            Assert.True(WaitFor(() => Shell.CurrentPage is T));
+            return (T)Shell.CurrentPage;
+        }
+
+        static T Popup<T>() where T : Page
+        {
+            Assert.True(WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is T));
+            return (T)(Page)PopupNavigation.Instance.PopupStack.Last();
+        }
 
         JobListViewModel Results()
         {
-            Assert.True(WaitFor(() => Shell.CurrentPage is JobListPage page && !((JobListViewModel)page.BindingContext).IsBusy));
-            return (JobListViewModel)Shell.CurrentPage.BindingContext;
+            var vm = (JobListViewModel)Showing<JobListPage>().BindingContext;
+            Assert.True(WaitFor(() => vm.SearchComplete));
+            return vm;
         }
 
         JobListViewModel Search(HomePage home, string keywords, string location)
@@ -41,14 +59,192 @@ namespace PelsaTix.Tests
             return Results();
         }
 
+        void Back()
+        {
+            Run(() => Shell.Navigation.PopAsync());
+        }
+
         [Fact]
         public void HomeSearch_ListsTheMatchingJobsWithTheServersCount()
         {
             var results = Search(Home(), "developer", "London");
 
-            var expected = Store.Jobs.Where(j => j.Location.Contains("London") && (j.JobTitle + j.JobDescription + j.CompanyName).Contains("developer", StringComparison.OrdinalIgnoreCase)).Select(j => j.JobID);
+            var expected = Recent("GBR").Where(j => j.Location.Contains("London")
+                && (j.JobTitle + j.JobDescription + j.CompanyName).Contains("developer", StringComparison.OrdinalIgnoreCase)).Select(j => j.JobID);
             Assert.Equal(expected.OrderBy(id => id), results.Items.Select(i => i.Id).OrderBy(id => id));
             Assert.StartsWith(expected.Count() + " job", results.Title);
+        }
+
+        [Fact]
+        public void HomeFilterPopup_ChosenJobTypeNarrowsTheSearch()
+        {
+            var home = Home();
+            var vm = (HomeViewModel)home.BindingContext;
+            vm.SearchOptionTapped.ExecuteAsync(vm.SearchOptions.Single(o => o.Id == "JobType"));
+            var popup = (MultiItemSelectListViewModel)Popup<MultiItemSelectListPage>().BindingContext;
+            var jobTypes = popup.FullList.Single(g => g.IsSelected).SelectableItems;
+            popup.SelectCommand.ExecuteAsync(jobTypes.Single(i => i.Id == "C"));
+            popup.OkCommand.ExecuteAsync();
+            Assert.True(WaitFor(() => vm.SearchOptions.Single(o => o.Id == "JobType").Text == "Contract"));
+
+            var results = Search(home, "", "");
+
+            Assert.Equal(Recent("GBR").Count(j => j.JobType == "C"), results.Items.Count);
+        }
+
+        [Fact]
+        public void ChangeCountry_SearchesTheChosenCountry()
+        {
+            var home = Home();
+            ((HomeViewModel)home.BindingContext).ChangeCountryCommand.ExecuteAsync();
+            var country = (CountryViewModel)Showing<CountryPage>().BindingContext;
+            country.CountrySelectCommand.ExecuteAsync(country.CountryList.Single(c => c.CountryCode3 == "IRL"));
+            country.OkCommand.ExecuteAsync();
+
+            var results = Search(Home(), "", "");
+
+            Assert.Equal(Recent("IRL").Count(), results.Items.Count);
+            Back();
+            Assert.Contains("Ireland", ((HomeViewModel)Home().BindingContext).CountryTxt);
+        }
+
+        [Fact]
+        public void Locate_FillsTheLocationFromTheDevicesPosition()
+        {
+            var vm = (HomeViewModel)Home().BindingContext;
+            vm.GetLocationCommand.ExecuteAsync();
+            Assert.True(WaitFor(() => vm.Location == "Westminster"));
+        }
+
+        [Fact]
+        public void ClearSearch_EmptiesTheFields()
+        {
+            var home = Home();
+            var vm = (HomeViewModel)home.BindingContext;
+            home.FindByName<Entry>("NewKeywords").Text = "nurse";
+            vm.ClearSearchCommand.ExecuteAsync();
+            Assert.True(WaitFor(() => vm.Keywords == null && home.FindByName<Entry>("NewKeywords").Text == null));
+        }
+
+        [Fact]
+        public void Results_OpenSaveAndMarkViewed()
+        {
+            var results = Search(Home(), "", "");
+            var job = results.Items[0];
+
+            results.SaveJob.ExecuteAsync(job);
+            Assert.True(job.IsSaved);
+            results.JobTapped.ExecuteAsync(job);
+            Showing<JobDetailPage>();
+            Back();
+            Assert.True(WaitFor(() => job.Viewed));
+            results.UnsaveJob.ExecuteAsync(job);
+            Assert.False(job.IsSaved);
+        }
+
+        [Fact]
+        public void Refine_SearchesAgainWithTheChangedCriteria()
+        {
+            var results = Search(Home(), "", "");
+            results.FilterCommand.ExecuteAsync();
+            var refine = Showing<SearchPage>();
+            var vm = (SearchViewModel)refine.BindingContext;
+            vm.Search.Keywords = "nurse";
+            vm.SearchCommand.ExecuteAsync();
+
+            var refined = Results();
+
+            Assert.Equal("Registered Nurse - Surgical Ward", Assert.Single(refined.Items).Title);
+        }
+
+        [Fact]
+        public void History_KeepsEachSearchNewestFirstAndRunsItAgain()
+        {
+            Search(Home(), "nurse", "");
+            Back();
+            Search(Home(), "engineer", "");
+            Back();
+            var vm = (HomeViewModel)Home().BindingContext;
+            Assert.True(WaitFor(() => vm.SearchHistory.Count > 0 && vm.SearchHistory[0].Keywords == "engineer"));
+
+            vm.ViewAllHistoryCommand.ExecuteAsync();
+            var history = (SearchHistoryViewModel)Showing<SearchHistoryPage>().BindingContext;
+            Assert.True(WaitFor(() => !history.IsBusy));
+            Assert.Equal(new[] { "engineer", "nurse" }, history.SearchHistory.Select(h => h.Keywords));
+            history.SearchSelectCommand.ExecuteAsync(history.SearchHistory[1]);
+
+            Assert.Equal("Registered Nurse - Surgical Ward", Assert.Single(Results().Items).Title);
+        }
+
+        [Fact]
+        public void History_SaveOpensAddSavedSearchAndClearEmptiesIt()
+        {
+            Search(Home(), "nurse", "");
+            Back();
+            ((HomeViewModel)Home().BindingContext).ViewAllHistoryCommand.ExecuteAsync();
+            var page = Showing<SearchHistoryPage>();
+            var history = (SearchHistoryViewModel)page.BindingContext;
+            Assert.True(WaitFor(() => history.SearchHistory.Count == 1));
+
+            history.SearchSaveCommand.ExecuteAsync(history.SearchHistory[0]);
+            Showing<AddSavedSearchPage>();
+            Back();
+            var clear = (StackLayout)((Grid)Shell.GetTitleView(Showing<SearchHistoryPage>())).Children[1];
+            ((TapGestureRecognizer)clear.GestureRecognizers[0]).SendTapped(clear);
+
+            Assert.True(WaitFor(() => !history.HasHistory));
+            Assert.False(Barrel.Current.Exists("SearchHistory") && Barrel.Current.Get<string>("SearchHistory") != null);
+        }
+
+        [Fact]
+        public void EmptySearch_ListsEveryJobOfTheCountry()
+        {
+            var results = Search(Home(), "", "");
+            Assert.Equal(Recent("GBR").Count(), results.SearchResult.Config.JobCount);
+        }
+
+        [Fact]
+        public void NoMatch_ShowsTheNoJobsView()
+        {
+            var results = Search(Home(), "astronaut", "");
+            Assert.Empty(results.Items);
+            Assert.False(results.HasResults);
+            Assert.StartsWith("0 jobs", results.Title);
+        }
+
+        [Fact]
+        public void Scroll_LoadsTheNextPagesUpToTheLast()
+        {
+            var template = Store.Jobs.First(j => j.Location == "Leeds");
+            for (int i = 0; i < 60; i++)
+            {
+                var job = template.Copy();
+                job.JobID = "9" + i.ToString("00000");
+                Store.Jobs.Add(job);
+            }
+            var results = Search(Home(), "", "Leeds");
+            Assert.Equal(50, results.Items.Count);
+
+            results.LoadItemsCommand.ExecuteAsync();
+            Assert.True(WaitFor(() => results.Items.Count == 62));
+            Assert.True(results.Items.Last().LastJob);
+            results.LoadItemsCommand.ExecuteAsync();
+            Pump(200);
+            Assert.Equal(62, results.Items.Count);
+        }
+
+        [Fact]
+        public void History_RepeatedSearchIsKeptOnce()
+        {
+            Search(Home(), "nurse", "");
+            Back();
+            Search(Home(), "nurse", "");
+            Back();
+            var vm = (HomeViewModel)Home().BindingContext;
+            vm.ViewAllHistoryCommand.ExecuteAsync();
+            var history = (SearchHistoryViewModel)Showing<SearchHistoryPage>().BindingContext;
+            Assert.True(WaitFor(() => !history.IsBusy && history.HasHistory));
+            Assert.Single(history.SearchHistory);
         }
     }
 }
