@@ -213,6 +213,16 @@ namespace PelsaTix.Tests
         }
 
         [Fact]
+        public void FailedSearch_ShowsNoJobsAndTheFailureMessage()
+        {
+            Store.Jobs.Add(null);
+            var results = Search(Home(), "nurse", "");
+            Assert.Equal("Failed to retrieve search", ((Label)((Frame)Popup<Rg.Plugins.Popup.Pages.PopupPage>().Content).Content).Text);
+            Assert.Empty(results.Items);
+            Assert.StartsWith("0 jobs", results.Title);
+        }
+
+        [Fact]
         public void Scroll_LoadsTheNextPagesUpToTheLast()
         {
             var template = Store.Jobs.First(j => j.Location == "Leeds");

@@ -337,7 +337,7 @@ namespace PelsaTix.ViewModels
 
             // "{0:n0}" adds group separators, so 1234 becomes "1,234 jobs found", formatted in the
             // current culture. A count of exactly 1 uses the singular.
-            Title = string.Format("{0:n0}", SearchResult.Config.JobCount) + (SearchResult.Config.JobCount == 1 ? " job found" : " jobs found");
+            Title = string.Format("{0:n0}", SearchResult.Config?.JobCount ?? 0) + (SearchResult.Config?.JobCount == 1 ? " job found" : " jobs found");
 
             IsBusy = false;
 
