@@ -222,8 +222,8 @@ namespace PelsaTix.Tests
             Assert.StartsWith("0 jobs", results.Title);
         }
 
-        [Fact]
-        public void Scroll_LoadsTheNextPagesUpToTheLast()
+        // 60 more jobs in Leeds: a search there has two pages of 50.
+        void SixtyMoreInLeeds()
         {
             var template = Store.Jobs.First(j => j.Location == "Leeds");
             for (int i = 0; i < 60; i++)
@@ -232,6 +232,12 @@ namespace PelsaTix.Tests
                 job.JobID = "9" + i.ToString("00000");
                 Store.Jobs.Add(job);
             }
+        }
+
+        [Fact]
+        public void Scroll_LoadsTheNextPagesUpToTheLast()
+        {
+            SixtyMoreInLeeds();
             var results = Search(Home(), "", "Leeds");
             Assert.Equal(50, results.Items.Count);
 
@@ -241,6 +247,22 @@ namespace PelsaTix.Tests
             results.LoadItemsCommand.ExecuteAsync();
             Pump(200);
             Assert.Equal(62, results.Items.Count);
+        }
+
+        [Fact]
+        public void SavedJob_ShowsAsSavedOnALaterPage()
+        {
+            SixtyMoreInLeeds();
+            var results = Search(Home(), "", "Leeds");
+            results.LoadItemsCommand.ExecuteAsync();
+            Assert.True(WaitFor(() => results.Items.Count == 62));
+            results.SaveJob.ExecuteAsync(results.Items[55]);
+            Back();
+
+            results = Search(Home(), "", "Leeds");
+            results.LoadItemsCommand.ExecuteAsync();
+            Assert.True(WaitFor(() => results.Items.Count == 62));
+            Assert.True(results.Items[55].IsSaved);
         }
 
         [Fact]

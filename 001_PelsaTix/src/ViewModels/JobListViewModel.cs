@@ -194,6 +194,8 @@ namespace PelsaTix.ViewModels
                     {
                         JobItem item = new JobItem(job);
 
+                        item.IsSaved = AllSavedJobs.FirstOrDefault(x => x.Id == item.Id) != null;
+
                         item.Viewed = viewedJobs.FirstOrDefault(x => x.Item1 == item.Id) != null;
 
                         Items.Add(item);
