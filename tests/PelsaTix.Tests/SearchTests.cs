@@ -38,6 +38,10 @@ namespace PelsaTix.Tests
             return (T)Shell.CurrentPage;
         }
 
+        static System.Collections.Generic.IEnumerable<Element> All(Element e) => new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(All));
+
+        static void Tap(View view) => ((TapGestureRecognizer)view.GestureRecognizers[0]).SendTapped(view);
+
         static T Popup<T>() where T : Page
         {
             Assert.True(WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is T));
@@ -80,7 +84,7 @@ namespace PelsaTix.Tests
         {
             var home = Home();
             var vm = (HomeViewModel)home.BindingContext;
-            vm.SearchOptionTapped.ExecuteAsync(vm.SearchOptions.Single(o => o.Id == "JobType"));
+            Tap(All(home).OfType<Frame>().First(f => f.BindingContext is SelectableItem o && o.Id == "JobType"));
             var popup = (MultiItemSelectListViewModel)Popup<MultiItemSelectListPage>().BindingContext;
             var jobTypes = popup.FullList.Single(g => g.IsSelected).SelectableItems;
             popup.SelectCommand.ExecuteAsync(jobTypes.Single(i => i.Id == "C"));
@@ -149,12 +153,18 @@ namespace PelsaTix.Tests
             results.FilterCommand.ExecuteAsync();
             var refine = Showing<SearchPage>();
             var vm = (SearchViewModel)refine.BindingContext;
-            vm.Search.Keywords = "nurse";
+            Tap(All(refine).OfType<Frame>().First(f => f.BindingContext is SelectableItem o && o.Id == "Ind"));
+            var popup = (MultiItemSelectListViewModel)Popup<MultiItemSelectListPage>().BindingContext;
+            var healthcare = Store.Jobs.Single(j => j.JobTitle.StartsWith("Registered Nurse")).PrimaryIndustryID;
+            popup.SelectCommand.ExecuteAsync(popup.FullList.Single(g => g.IsSelected).SelectableItems.Single(i => i.Id == healthcare));
+            popup.OkCommand.ExecuteAsync();
+            Assert.True(WaitFor(() => vm.SearchOptions.Single(o => o.Id == "Ind").Text == "1 industry"));
             vm.SearchCommand.ExecuteAsync();
 
             var refined = Results();
 
-            Assert.Equal("Registered Nurse - Surgical Ward", Assert.Single(refined.Items).Title);
+            Assert.NotSame(results, refined);
+            Assert.Equal(Recent("GBR").Count(j => j.PrimaryIndustryID == healthcare || j.SecondaryIndustryID == healthcare), refined.Items.Count);
         }
 
         [Fact]

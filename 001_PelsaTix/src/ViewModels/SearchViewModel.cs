@@ -304,11 +304,15 @@ namespace PelsaTix.ViewModels
                             IndustryList = new ObservableCollection<SelectableItem>(list.SelectableItems);
                             Search.Industries = items.Where(x => x.Selected).Select(s => s.Id).ToList();
                             // When every industry is selected or none is, the label reads all
-                            // industries. Any other case shows the count, e.g. 3 of 10 selected
+                            // industries, and one reads oneIndustry. Any other case shows the count, e.g. 3 of 10 selected
                             // gives someIndustries with 3.
                             if (items.Count() == IndustryList.Count || items.Count() == 0)
                             {
                                 IndustryTxt = TextResourcing.Mobile.allIndustries;
+                            }
+                            else if (items.Count() == 1)
+                            {
+                                IndustryTxt = TextResourcing.Mobile.oneIndustry;
                             }
                             else
                             {
