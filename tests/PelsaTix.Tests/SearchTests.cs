@@ -174,8 +174,13 @@ namespace PelsaTix.Tests
             Back();
             Search(Home(), "engineer", "");
             Back();
-            var vm = (HomeViewModel)Home().BindingContext;
-            Assert.True(WaitFor(() => vm.SearchHistory.Count > 0 && vm.SearchHistory[0].Keywords == "engineer"));
+            var home = Home();
+            var vm = (HomeViewModel)home.BindingContext;
+            Grid card = null;
+            Assert.True(WaitFor(() => (card = All(home).OfType<Grid>().FirstOrDefault(g => g.BindingContext is SearchHistoryModel && g.GestureRecognizers.Count > 0))?.BindingContext is SearchHistoryModel { Keywords: "engineer" }));
+            Tap(card);
+            Assert.Equal(Recent("GBR").Count(j => j.JobTitle.Contains("Engineer")), Results().Items.Count);
+            Back();
 
             vm.ViewAllHistoryCommand.ExecuteAsync();
             var history = (SearchHistoryViewModel)Showing<SearchHistoryPage>().BindingContext;
