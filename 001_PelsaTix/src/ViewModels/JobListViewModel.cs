@@ -194,6 +194,8 @@ namespace PelsaTix.ViewModels
                     {
                         JobItem item = new JobItem(job);
 
+                        item.IsSaved = AllSavedJobs.FirstOrDefault(x => x.Id == item.Id) != null;
+
                         item.Viewed = viewedJobs.FirstOrDefault(x => x.Item1 == item.Id) != null;
 
                         Items.Add(item);
@@ -337,7 +339,7 @@ namespace PelsaTix.ViewModels
 
             // "{0:n0}" adds group separators, so 1234 becomes "1,234 jobs found", formatted in the
             // current culture. A count of exactly 1 uses the singular.
-            Title = string.Format("{0:n0}", SearchResult.Config.JobCount) + (SearchResult.Config.JobCount == 1 ? " job found" : " jobs found");
+            Title = string.Format("{0:n0}", SearchResult.Config?.JobCount ?? 0) + (SearchResult.Config?.JobCount == 1 ? " job found" : " jobs found");
 
             IsBusy = false;
 
