@@ -311,6 +311,8 @@ namespace PelsaTix.ViewModels
                         MessagingCenter.Send<object, string>(this, "BadssID", "bad");
                     }
                 });
+                if (SavedSearch == null)
+                    return;
 
                 Title = SavedSearch.SearchName;
                 // Saved jobs are read before the search runs, because RunSavedSearch uses

@@ -380,6 +380,10 @@ namespace PelsaTix.ViewModels
                         }
                     }
                 }
+                if (SavedSearches.Count == 0)
+                    EmptyList = false;
+                if (SavedSearchesNotifs.Count == 0)
+                    EmptyNotifList = false;
                 // The short delay runs before the selection state is reset.
                 await Task.Delay(100);
                 await TrashCancelSelected();

@@ -1,0 +1,277 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using JobBoardServer;
+using MvvmHelpers.Commands;
+using PelsaTix.ViewModels;
+using PelsaTix.Views;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+using Xunit;
+
+namespace PelsaTix.Tests
+{
+    public class SavedSearchTests : AppTest
+    {
+        const string User = "user@example.com";
+
+        readonly List<string> popups = new List<string>();
+
+        ConnectViewModel connect;
+
+        // Starts the app and signs in from the Activity tab's login page.
+        void SignIn(string email = User, string password = "Secret1!")
+        {
+            Start();
+            PopupNavigation.Instance.Pushed += (s, e) => popups.Add((e.Page.Content as Frame)?.Content is Label l ? l.Text : e.Page.GetType().Name);
+            Shell.CurrentItem.CurrentItem = Shell.CurrentItem.Items.Single(tab => tab.Title == "Activity");
+            Assert.True(WaitFor(() => Shell.CurrentPage is ConnectPage));
+            connect = (ConnectViewModel)Shell.CurrentPage.BindingContext;
+            Run(() => connect.LoginCommand.ExecuteAsync());
+            Assert.True(WaitFor(() => Shell.CurrentPage is LoginPage));
+            var login = (LoginViewModel)Shell.CurrentPage.BindingContext;
+            login.Email = email;
+            login.Password = password;
+            Run(() => login.LoginCommand.ExecuteAsync());
+            Assert.True(WaitFor(() => Shell.CurrentPage is ConnectPage && connect.LoggedIn));
+        }
+
+        // Signs in and opens the saved-search list from the Activity tab (the alerts tab when showNormal is false).
+        SavedSearchesViewModel OpenList(bool showNormal = true, string email = User, string password = "Secret1!")
+        {
+            SignIn(email, password);
+            Run(() => (showNormal ? connect.SavedSearchesCustomCommand : connect.NotifCommand).ExecuteAsync());
+            Assert.True(WaitFor(() => Shell.CurrentPage is SavedSearchesCustomTab));
+            var list = (SavedSearchesViewModel)Shell.CurrentPage.BindingContext;
+            Assert.True(WaitFor(() => !list.IsBusy));
+            return list;
+        }
+
+        T Open<T>(Func<Task> command) where T : Page
+        {
+            Run(command);
+            Assert.True(WaitFor(() => Shell.CurrentPage is T));
+            return (T)Shell.CurrentPage;
+        }
+
+        List<SavedSearch> Saved(string email = User) => Store.SavedSearches.Where(s => s.Email == email).ToList();
+
+        void Seed(string name, int frequency, DateTime created, int features = 0)
+        {
+            lock (Store)
+                Store.SavedSearches.Add(new SavedSearch
+                {
+                    Email = User,
+                    Item = new SavedSearchItem { SearchID = name, SearchName = name, EmailFrequency = frequency, CreatedDate = created, Features = features, Query = new JobSearchQuery { Days = "7" } }
+                });
+        }
+
+        [Fact]
+        public void List_ShowsAllSearchesAndThoseWithAlerts()
+        {
+            Seed("Nurses", 0, DateTime.Now);
+            var list = OpenList(showNormal: false);
+
+            Assert.False(list.ShowNormal);
+            Assert.Equal(new[] { "Nurses", "Developer jobs" }, list.SavedSearches.Select(s => s.SearchName));
+            Assert.Equal(new[] { "Developer jobs" }, list.SavedSearchesNotifs.Select(s => s.SearchName));
+            Run(() => list.TabCommand.ExecuteAsync());
+            Assert.True(list.ShowNormal);
+        }
+
+        [Fact]
+        public void List_WithNoSearches_ShowsTheEmptyView()
+        {
+            var list = OpenList(email: "sam.taylor@example.org", password: "Hunter22");
+
+            Assert.Empty(list.SavedSearches);
+            Assert.False(list.EmptyList);
+            Assert.False(list.EmptyNotifList);
+        }
+
+        [Fact]
+        public void Run_ShowsTheStoredQuerysJobs_OpensAJob_AndSavesOne()
+        {
+            var list = OpenList();
+            var page = Open<SavedSearchJobListPage>(() => list.SavedSearchSelectCommand.ExecuteAsync(list.SavedSearches.Single()));
+            var run = (SavedSearchesJobListViewModel)page.BindingContext;
+            Assert.True(WaitFor(() => run.SearchComplete));
+
+            // The stored query: "developer", GBR, industry 01, last 7 days, latest first.
+            Assert.Equal(new[] { "100101", "100102" }, run.Items.Select(j => j.Id));
+            Assert.Equal("Developer jobs", run.Title);
+
+            Run(() => run.SaveJob.ExecuteAsync(run.Items[0]));
+            Assert.True(run.Items[0].IsSaved);
+            Open<JobDetailPage>(() => run.JobTapped.ExecuteAsync(run.Items[0]));
+        }
+
+        [Fact]
+        public void Add_FromTheList_StoresTheSearchWithThePopupsChoiceAndItsAlert()
+        {
+            var list = OpenList();
+            var page = Open<AddSavedSearchPage>(() => list.AddCommand.ExecuteAsync());
+            var add = (AddSavedSearchViewModel)page.BindingContext;
+            page.FindByName<Entry>("NewSearchName").Text = "Nursing";
+            page.FindByName<Entry>("NewKeywords").Text = "nurse";
+
+            Run(async () =>
+            {
+                var choosing = add.SearchOptionTapped.ExecuteAsync(add.SearchOptions.Single(o => o.Id == "Prox"));
+                await Task.Delay(50);
+                var options = (MultiItemSelectListViewModel)PopupNavigation.Instance.PopupStack.Last().BindingContext;
+                await options.SelectCommand.ExecuteAsync(options.FullList.Single(l => l.ListType == MultiItemSelectListViewModel.EnumListType.Prox).SelectableItems.Single(i => i.Id == "10"));
+                await options.OkCommand.ExecuteAsync();
+                await choosing;
+            });
+            Run(() => add.EmailSelectCommand.ExecuteAsync(add.EmailAlertList.Single(i => i.Text == "Daily")));
+            Run(() => add.AddSearchCommand.ExecuteAsync());
+
+            Assert.True(WaitFor(() => Saved().Any(s => s.Item.SearchName == "Nursing" && s.AlertCount == 50)));
+            var stored = Saved().Single(s => s.Item.SearchName == "Nursing").Item;
+            Assert.Equal(("nurse", 10, 1), (stored.Query.KeywordQuery, stored.Query.Proximity, stored.EmailFrequency));
+            Assert.True(WaitFor(() => Shell.CurrentPage is SavedSearchesCustomTab));
+        }
+
+        [Fact]
+        public void Edit_LoadsTheSearch_StoresNewKeywordsAndAlert()
+        {
+            var list = OpenList();
+            var page = Open<EditSavedSearchPage>(() => list.SavedSearchEdit.ExecuteAsync(list.SavedSearches.Single()));
+            var edit = (EditSavedSearchViewModel)page.BindingContext;
+            Assert.True(WaitFor(() => edit.SearchOptions.Count == 5));
+            Assert.Equal("developer", page.FindByName<Entry>("NewKeywords").Text);
+
+            page.FindByName<Entry>("NewKeywords").Text = "engineer";
+            Run(() => edit.EmailAlertTapped.ExecuteAsync(edit.EmailAlertList.Single(i => i.Text == "Instant")));
+            Run(() => edit.EditSearchCommand.ExecuteAsync());
+
+            Assert.True(WaitFor(() => Saved().Single().Item.Query.KeywordQuery == "engineer"));
+            Assert.Equal(100, Saved().Single().Item.EmailFrequency);
+            Assert.True(WaitFor(() => Shell.CurrentPage is SavedSearchesCustomTab));
+        }
+
+        [Fact]
+        public void Edit_ASearchWithFeatures_ShowsTheMessageInsteadOfThePage()
+        {
+            Seed("Featured", 0, DateTime.Now, features: 2);
+            var list = OpenList();
+
+            Run(() => list.SavedSearchEdit.ExecuteAsync(list.SavedSearches.Single(s => s.SearchName == "Featured")));
+
+            Assert.True(WaitFor(() => popups.Any(p => p.StartsWith("Search contains features"))));
+            Assert.IsType<SavedSearchesCustomTab>(Shell.CurrentPage);
+        }
+
+        [Fact]
+        public void DeleteOne_BySwipe_RemovesItOnTheServer()
+        {
+            var list = OpenList();
+
+            Run(() => list.SavedSearchDelete.ExecuteAsync(list.SavedSearches.Single()));
+
+            Assert.Empty(Saved());
+            Assert.False(list.EmptyList);
+        }
+
+        [Fact]
+        public void DeleteSeveral_ByMultiSelect_RemovesTheChosenOnTheServer()
+        {
+            Seed("Nurses", 0, DateTime.Now);
+            var list = OpenList();
+            var select = ((Grid)((ContentPage)Shell.CurrentPage).Content).Children.OfType<StackLayout>().Last().Children.OfType<Button>().ToList();
+
+            Run(() => ((AsyncCommand)select[0].Command).ExecuteAsync());
+            foreach (var item in list.SavedSearches.ToList())
+                Run(() => list.SavedSearchSelectCommand.ExecuteAsync(item));
+            Run(() => ((AsyncCommand)select[1].Command).ExecuteAsync());
+
+            Assert.Empty(Saved());
+            Assert.True(list.SingleSelect);
+            Assert.False(list.EmptyList);
+        }
+
+        [Fact]
+        public void AddWithoutAName_IsNotSaved()
+        {
+            var list = OpenList();
+            var page = Open<AddSavedSearchPage>(() => list.AddCommand.ExecuteAsync());
+            var add = (AddSavedSearchViewModel)page.BindingContext;
+            page.FindByName<Entry>("NewSearchName").Text = "   ";
+
+            Run(() => add.AddSearchCommand.ExecuteAsync());
+            Pump(1500);
+
+            Assert.Single(Saved());
+            Assert.False(add.SearchNameValid);
+            Assert.Same(page, Shell.CurrentPage);
+        }
+
+        [Theory]
+        [InlineData("None", 0, 0)]
+        [InlineData("Instant", 100, 50)]
+        [InlineData("Daily", 1, 50)]
+        public void Add_SendsEachAlertSettingAsTheCodeSendsIt(string alert, int frequency, int alertCount)
+        {
+            var list = OpenList();
+            var page = Open<AddSavedSearchPage>(() => list.AddCommand.ExecuteAsync());
+            var add = (AddSavedSearchViewModel)page.BindingContext;
+            page.FindByName<Entry>("NewSearchName").Text = alert;
+
+            Run(() => add.EmailSelectCommand.ExecuteAsync(add.EmailAlertList.Single(i => i.Text == alert)));
+            Run(() => add.AddSearchCommand.ExecuteAsync());
+
+            Assert.True(WaitFor(() => Shell.CurrentPage is SavedSearchesCustomTab));
+            Pump(500);
+            var stored = Saved().Single(s => s.Item.SearchName == alert);
+            Assert.Equal((frequency, alertCount), (stored.Item.EmailFrequency, stored.AlertCount));
+        }
+
+        [Fact]
+        public void Run_ASearchThatNoLongerExists_SendsBadssIDOnceAndLeaves()
+        {
+            var sent = 0;
+            MessagingCenter.Subscribe<object, string>(this, "BadssID", (o, m) => sent++);
+            Start("gone");
+            PopupNavigation.Instance.Pushed += (s, e) => popups.Add((e.Page.Content as Frame)?.Content is Label l ? l.Text : e.Page.GetType().Name);
+
+            Assert.True(WaitFor(() => sent > 0));
+            Assert.True(WaitFor(() => popups.Contains("Failed to get Saved Search. Please check that you're logged in.")));
+            Assert.Equal(1, sent);
+            Assert.IsType<HomePage>(Shell.CurrentPage);
+        }
+
+        [Fact]
+        public void Sort_ByNameAndByDate_ReordersBothLists()
+        {
+            Seed("Alpha", 100, DateTime.Now.AddDays(-30));
+            Seed("Beta", 0, DateTime.Now);
+            var list = OpenList();
+            Assert.Equal(new[] { "Beta", "Developer jobs", "Alpha" }, list.SavedSearches.Select(s => s.SearchName));
+
+            Sort(list, "Name Ascending");
+            Assert.Equal(new[] { "Alpha", "Beta", "Developer jobs" }, list.SavedSearches.Select(s => s.SearchName));
+            Assert.Equal(new[] { "Alpha", "Developer jobs" }, list.SavedSearchesNotifs.Select(s => s.SearchName));
+
+            Sort(list, "Date Ascending");
+            Assert.Equal(new[] { "Alpha", "Developer jobs", "Beta" }, list.SavedSearches.Select(s => s.SearchName));
+            Assert.Equal((SortListViewModel.EnumOrder.Asc, SortListViewModel.EnumSortType.Date), (list.Order, list.Type));
+        }
+
+        // Opens the sort popup from the list's sort pill and chooses one of its rows.
+        void Sort(SavedSearchesViewModel list, string choice)
+        {
+            Run(async () =>
+            {
+                var sorting = list.OpenSortCommand.ExecuteAsync();
+                await Task.Delay(50);
+                var sort = (SortListViewModel)PopupNavigation.Instance.PopupStack.Last().BindingContext;
+                var row = sort.NameItems.Concat(sort.DateItems).Single(i => i.Name == choice);
+                await (row.Type == SortListViewModel.EnumSortType.Name ? sort.NameSelectCommand : sort.DateSelectCommand).ExecuteAsync(row);
+                await sort.OkCommand.ExecuteAsync();
+                await sorting;
+            });
+        }
+    }
+}
