@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using JobBoardServer;
 using MvvmHelpers.Commands;
+using PelsaTix.Models;
 using PelsaTix.ViewModels;
 using PelsaTix.Views;
 using Rg.Plugins.Popup.Services;
@@ -55,12 +56,26 @@ namespace PelsaTix.Tests
             return (T)Shell.CurrentPage;
         }
 
-        List<SavedSearch> Saved(string email = User) => Store.SavedSearches.Where(s => s.Email == email).ToList();
+        // Taps a search option pill, chooses one row of that list in the popup and presses OK.
+        void Choose(AsyncCommand<SelectableItem> optionTapped, IEnumerable<SelectableItem> options, MultiItemSelectListViewModel.EnumListType type, string id)
+        {
+            Run(async () =>
+            {
+                var choosing = optionTapped.ExecuteAsync(options.Single(o => o.Id == type.ToString()));
+                await Task.Delay(50);
+                var popup = (MultiItemSelectListViewModel)PopupNavigation.Instance.PopupStack.Last().BindingContext;
+                await popup.SelectCommand.ExecuteAsync(popup.FullList.Single(l => l.ListType == type).SelectableItems.Single(i => i.Id == id));
+                await popup.OkCommand.ExecuteAsync();
+                await choosing;
+            });
+        }
+
+        List<JobBoardServer.SavedSearch> Saved(string email = User) => Store.SavedSearches.Where(s => s.Email == email).ToList();
 
         void Seed(string name, int frequency, DateTime created, int features = 0)
         {
             lock (Store)
-                Store.SavedSearches.Add(new SavedSearch
+                Store.SavedSearches.Add(new JobBoardServer.SavedSearch
                 {
                     Email = User,
                     Item = new SavedSearchItem { SearchID = name, SearchName = name, EmailFrequency = frequency, CreatedDate = created, Features = features, Query = new JobSearchQuery { Days = "7" } }
@@ -116,15 +131,7 @@ namespace PelsaTix.Tests
             page.FindByName<Entry>("NewSearchName").Text = "Nursing";
             page.FindByName<Entry>("NewKeywords").Text = "nurse";
 
-            Run(async () =>
-            {
-                var choosing = add.SearchOptionTapped.ExecuteAsync(add.SearchOptions.Single(o => o.Id == "Prox"));
-                await Task.Delay(50);
-                var options = (MultiItemSelectListViewModel)PopupNavigation.Instance.PopupStack.Last().BindingContext;
-                await options.SelectCommand.ExecuteAsync(options.FullList.Single(l => l.ListType == MultiItemSelectListViewModel.EnumListType.Prox).SelectableItems.Single(i => i.Id == "10"));
-                await options.OkCommand.ExecuteAsync();
-                await choosing;
-            });
+            Choose(add.SearchOptionTapped, add.SearchOptions, MultiItemSelectListViewModel.EnumListType.Prox, "10");
             Run(() => add.EmailSelectCommand.ExecuteAsync(add.EmailAlertList.Single(i => i.Text == "Daily")));
             Run(() => add.AddSearchCommand.ExecuteAsync());
 
@@ -132,6 +139,41 @@ namespace PelsaTix.Tests
             var stored = Saved().Single(s => s.Item.SearchName == "Nursing").Item;
             Assert.Equal(("nurse", 10, 1), (stored.Query.KeywordQuery, stored.Query.Proximity, stored.EmailFrequency));
             Assert.True(WaitFor(() => Shell.CurrentPage is SavedSearchesCustomTab));
+        }
+
+        [Fact]
+        public void AddFromSearchHistory_WithADailyAlert_IsListedUnderAlertsAndRunsLikeTheSearch()
+        {
+            SignIn();
+            Shell.CurrentItem.CurrentItem = Shell.CurrentItem.Items.Single(tab => tab.Title == "Search");
+            Assert.True(WaitFor(() => Shell.CurrentPage is HomePage));
+            var home = (HomeViewModel)Shell.CurrentPage.BindingContext;
+            home.Keywords = "developer";
+            var search = (JobListViewModel)Open<JobListPage>(() => home.SearchCommand.ExecuteAsync()).BindingContext;
+            Assert.True(WaitFor(() => search.SearchComplete));
+            var found = search.Items.Select(j => j.Id).ToList();
+
+            Shell.CurrentItem.CurrentItem = Shell.CurrentItem.Items.Single(tab => tab.Title == "Activity");
+            var history = (SearchHistoryViewModel)Open<SearchHistoryPage>(() => connect.SearchHistoryCommand.ExecuteAsync()).BindingContext;
+            Assert.True(WaitFor(() => history.SearchHistory.Count == 1));
+            var page = Open<AddSavedSearchPage>(() => history.SearchSaveCommand.ExecuteAsync(history.SearchHistory[0]));
+            var add = (AddSavedSearchViewModel)page.BindingContext;
+            Assert.Equal("developer", page.FindByName<Entry>("NewKeywords").Text);
+            page.FindByName<Entry>("NewSearchName").Text = "Developers";
+            Run(() => add.EmailSelectCommand.ExecuteAsync(add.EmailAlertList.Single(i => i.Text == "Daily")));
+            Run(() => add.AddSearchCommand.ExecuteAsync());
+            Assert.True(WaitFor(() => Shell.CurrentPage is SearchHistoryPage));
+
+            Run(() => Shell.Navigation.PopAsync());
+            Run(() => connect.NotifCommand.ExecuteAsync());
+            Assert.True(WaitFor(() => Shell.CurrentPage is SavedSearchesCustomTab));
+            var list = (SavedSearchesViewModel)Shell.CurrentPage.BindingContext;
+            Assert.True(WaitFor(() => !list.IsBusy));
+            var saved = list.SavedSearchesNotifs.Single(s => s.SearchName == "Developers");
+            Assert.Equal(1, saved.EmailFrequency);
+            var run = (SavedSearchesJobListViewModel)Open<SavedSearchJobListPage>(() => list.SavedSearchSelectCommand.ExecuteAsync(saved)).BindingContext;
+            Assert.True(WaitFor(() => run.SearchComplete));
+            Assert.Equal(found, run.Items.Select(j => j.Id));
         }
 
         [Fact]
@@ -144,11 +186,12 @@ namespace PelsaTix.Tests
             Assert.Equal("developer", page.FindByName<Entry>("NewKeywords").Text);
 
             page.FindByName<Entry>("NewKeywords").Text = "engineer";
+            Choose(edit.SearchOptionTapped, edit.SearchOptions, MultiItemSelectListViewModel.EnumListType.Posted, "3");
             Run(() => edit.EmailAlertTapped.ExecuteAsync(edit.EmailAlertList.Single(i => i.Text == "Instant")));
             Run(() => edit.EditSearchCommand.ExecuteAsync());
 
             Assert.True(WaitFor(() => Saved().Single().Item.Query.KeywordQuery == "engineer"));
-            Assert.Equal(100, Saved().Single().Item.EmailFrequency);
+            Assert.Equal((100, "3"), (Saved().Single().Item.EmailFrequency, Saved().Single().Item.Query.Days));
             Assert.True(WaitFor(() => Shell.CurrentPage is SavedSearchesCustomTab));
         }
 
