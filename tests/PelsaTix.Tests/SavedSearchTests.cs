@@ -142,6 +142,21 @@ namespace PelsaTix.Tests
         }
 
         [Fact]
+        public void Run_PagesByFifty_AndLoadsTheNextPageAtTheEndOfTheList()
+        {
+            lock (Store)
+                Store.Jobs.AddRange(Enumerable.Range(1, 55).Select(i => { var j = Store.Jobs[0].Copy(); j.JobID = "9" + i.ToString("000"); return j; }));
+            var list = OpenList();
+            var run = (SavedSearchesJobListViewModel)Open<SavedSearchJobListPage>(() => list.SavedSearchSelectCommand.ExecuteAsync(list.SavedSearches.Single())).BindingContext;
+            Assert.True(WaitFor(() => run.SearchComplete));
+            Assert.Equal((50, "57 jobs found"), (run.Items.Count, run.Subtitle));
+
+            Run(() => run.LoadItemsCommand.ExecuteAsync());
+            Assert.True(WaitFor(() => run.Items.Count == 57 && !run.Searching));
+            Assert.True(run.Items.Last().LastJob);
+        }
+
+        [Fact]
         public void AddFromSearchHistory_WithADailyAlert_IsListedUnderAlertsAndRunsLikeTheSearch()
         {
             SignIn();
