@@ -266,6 +266,21 @@ namespace PelsaTix.Tests
             Assert.Same(page, Shell.CurrentPage);
         }
 
+        [Fact]
+        public void Add_RefusedByTheServer_StoresNothingAndLeavesThePage()
+        {
+            var list = OpenList();
+            var page = Open<AddSavedSearchPage>(() => list.AddCommand.ExecuteAsync());
+            page.FindByName<Entry>("NewSearchName").Text = "Refused";
+            lock (Store)
+                Store.Sessions.Clear();
+
+            Run(() => ((AddSavedSearchViewModel)page.BindingContext).AddSearchCommand.ExecuteAsync());
+
+            Assert.True(WaitFor(() => Shell.CurrentPage is SavedSearchesCustomTab));
+            Assert.DoesNotContain(Saved(), s => s.Item.SearchName == "Refused");
+        }
+
         [Theory]
         [InlineData("None", 0, 0)]
         [InlineData("Instant", 100, 50)]

@@ -1277,6 +1277,8 @@ namespace PelsaTix.ViewModels
 
                         resString = SendRequest(req);
                     }
+                    if (resString == null)
+                        return;
 
                     // The reply is itself a serialized string. Once unwrapped, its content is the
                     // id passed to EmailAlert.
