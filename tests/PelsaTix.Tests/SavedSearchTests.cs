@@ -267,7 +267,7 @@ namespace PelsaTix.Tests
         }
 
         [Fact]
-        public void Add_RefusedByTheServer_StoresNothingAndLeavesThePage()
+        public void Add_RefusedByTheServer_StoresNothingAndTheListStopsLoading()
         {
             var list = OpenList();
             var page = Open<AddSavedSearchPage>(() => list.AddCommand.ExecuteAsync());
@@ -279,6 +279,7 @@ namespace PelsaTix.Tests
 
             Assert.True(WaitFor(() => Shell.CurrentPage is SavedSearchesCustomTab));
             Assert.DoesNotContain(Saved(), s => s.Item.SearchName == "Refused");
+            Assert.True(WaitFor(() => !list.IsBusy));
         }
 
         [Theory]

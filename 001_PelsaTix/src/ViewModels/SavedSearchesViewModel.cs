@@ -482,6 +482,7 @@ namespace PelsaTix.ViewModels
             {
                 Console.WriteLine(ex);
             }
+            IsBusy = false;
         }
 
         /// <summary>
