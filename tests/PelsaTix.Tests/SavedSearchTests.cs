@@ -238,12 +238,12 @@ namespace PelsaTix.Tests
         {
             Seed("Nurses", 0, DateTime.Now);
             var list = OpenList();
-            var select = ((Grid)((ContentPage)Shell.CurrentPage).Content).Children.OfType<StackLayout>().Last().Children.OfType<Button>().ToList();
+            var buttons = ((Grid)((ContentPage)Shell.CurrentPage).Content).Children.OfType<StackLayout>().SelectMany(b => b.Children.OfType<Button>()).ToList();
 
-            Run(() => ((AsyncCommand)select[0].Command).ExecuteAsync());
+            Run(() => ((AsyncCommand)buttons.Single(b => b.Text == "Select").Command).ExecuteAsync());
             foreach (var item in list.SavedSearches.ToList())
                 Run(() => list.SavedSearchSelectCommand.ExecuteAsync(item));
-            Run(() => ((AsyncCommand)select[1].Command).ExecuteAsync());
+            Run(() => ((AsyncCommand)buttons.Single(b => b.Text == "Delete").Command).ExecuteAsync());
 
             Assert.Empty(Saved());
             Assert.True(list.SingleSelect);
