@@ -18,7 +18,7 @@ namespace HeadlessForms
         static readonly Queue<Action> Queue = new Queue<Action>();
         static readonly HashSet<Timer> Timers = new HashSet<Timer>();
         static readonly object Subscriber = new object();
-        static readonly MainLoopContext Context = new MainLoopContext();
+        static MainLoopContext Context = new MainLoopContext();
         static Thread mainThread;
 
         // The alerts shown (title, message), and the answers given to the next alerts, action sheets and prompts.
@@ -170,6 +170,7 @@ namespace HeadlessForms
                     timer.Dispose();
                 Timers.Clear();
             }
+            Context = new MainLoopContext();
             Application.Current = null;
             const BindingFlags statics = BindingFlags.NonPublic | BindingFlags.Static;
             typeof(MessagingCenter).GetMethod("ClearSubscribers", statics).Invoke(null, null);
@@ -273,12 +274,19 @@ namespace HeadlessForms
             return true;
         }
 
+        // A context left from before a Reset belongs to an app that is gone: what is posted to it is dropped.
         class MainLoopContext : SynchronizationContext
         {
-            public override void Post(SendOrPostCallback d, object state) => HeadlessPlatform.Post(() => d(state));
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                if (this == Context)
+                    HeadlessPlatform.Post(() => d(state));
+            }
 
             public override void Send(SendOrPostCallback d, object state)
             {
+                if (this != Context)
+                    return;
                 if (IsMainThread)
                 {
                     d(state);

@@ -59,7 +59,7 @@ namespace PelsaTix.Tests
 
         protected App Start(string ssID = null) => App = MainActivity.Start(ssID);
 
-        protected static void Run(Func<Task> action) => HeadlessPlatform.Run(action);
+        protected static void Run(Func<Task> action) => HeadlessPlatform.Run(() => action().WaitAsync(Timeout));
 
         protected static bool WaitFor(Func<bool> condition) => HeadlessPlatform.WaitFor(condition, Timeout);
 
