@@ -106,7 +106,7 @@ namespace PelsaTix.Tests
         }
 
         [Fact]
-        public void Run_ShowsTheStoredQuerysJobs_OpensAJob_AndSavesOne()
+        public void Run_ShowsTheStoredQuerysJobs_SavesAndUnsaves_OpensAJob()
         {
             var list = OpenList();
             var page = Open<SavedSearchJobListPage>(() => list.SavedSearchSelectCommand.ExecuteAsync(list.SavedSearches.Single()));
@@ -117,8 +117,10 @@ namespace PelsaTix.Tests
             Assert.Equal(new[] { "100101", "100102" }, run.Items.Select(j => j.Id));
             Assert.Equal("Developer jobs", run.Title);
 
+            Run(() => run.SaveJob.ExecuteAsync(run.Items[1]));
             Run(() => run.SaveJob.ExecuteAsync(run.Items[0]));
-            Assert.True(run.Items[0].IsSaved);
+            Run(() => run.UnsaveJob.ExecuteAsync(run.Items[1]));
+            Assert.Equal((true, false), (run.Items[0].IsSaved, run.Items[1].IsSaved));
             Open<JobDetailPage>(() => run.JobTapped.ExecuteAsync(run.Items[0]));
         }
 
