@@ -102,6 +102,7 @@ namespace PelsaTix.Tests
             var home = Home();
             ((HomeViewModel)home.BindingContext).ChangeCountryCommand.ExecuteAsync();
             var country = (CountryViewModel)Showing<CountryPage>().BindingContext;
+            Assert.True(WaitFor(() => country.CountryList != null));
             country.CountrySelectCommand.ExecuteAsync(country.CountryList.Single(c => c.CountryCode3 == "IRL"));
             country.OkCommand.ExecuteAsync();
 
