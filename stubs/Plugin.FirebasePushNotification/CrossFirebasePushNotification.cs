@@ -1,5 +1,6 @@
-// Stands in for Plugin.FirebasePushNotification: the device's push token, made once and kept under the data folder.
+// Stands in for Plugin.FirebasePushNotification: the device's push token, made once and kept under the data folder, and the messages the push service delivers.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Security.Cryptography;
 
@@ -14,10 +15,30 @@ namespace Plugin.FirebasePushNotification
 
     public delegate void FirebasePushNotificationTokenEventHandler(object source, FirebasePushNotificationTokenEventArgs e);
 
+    // A message's data, as the push service delivers it.
+    public class FirebasePushNotificationDataEventArgs : EventArgs
+    {
+        public FirebasePushNotificationDataEventArgs(IDictionary<string, object> data) => Data = data;
+
+        public IDictionary<string, object> Data { get; }
+    }
+
+    public delegate void FirebasePushNotificationDataEventHandler(object source, FirebasePushNotificationDataEventArgs e);
+
+    // The data of the message the user tapped.
+    public class FirebasePushNotificationResponseEventArgs : FirebasePushNotificationDataEventArgs
+    {
+        public FirebasePushNotificationResponseEventArgs(IDictionary<string, object> data) : base(data) { }
+    }
+
+    public delegate void FirebasePushNotificationResponseEventHandler(object source, FirebasePushNotificationResponseEventArgs e);
+
     public interface IFirebasePushNotification
     {
         string Token { get; }
         event FirebasePushNotificationTokenEventHandler OnTokenRefresh;
+        event FirebasePushNotificationDataEventHandler OnNotificationReceived;
+        event FirebasePushNotificationResponseEventHandler OnNotificationOpened;
     }
 
     public static class CrossFirebasePushNotification
@@ -26,11 +47,23 @@ namespace Plugin.FirebasePushNotification
 
         // For the host: the push service issues a new token (kept) and tells the app.
         public static void RefreshToken() => ((FirebasePushNotificationManager)Current).Refresh();
+
+        // For the host: the push service delivers a message with this data while the app runs.
+        public static void ReceiveNotification(IDictionary<string, object> data) => ((FirebasePushNotificationManager)Current).Received(data);
+
+        // For the host: the user taps the notification of a message with this data.
+        public static void OpenNotification(IDictionary<string, object> data) => ((FirebasePushNotificationManager)Current).Opened(data);
     }
 
     class FirebasePushNotificationManager : IFirebasePushNotification
     {
         public event FirebasePushNotificationTokenEventHandler OnTokenRefresh;
+        public event FirebasePushNotificationDataEventHandler OnNotificationReceived;
+        public event FirebasePushNotificationResponseEventHandler OnNotificationOpened;
+
+        internal void Received(IDictionary<string, object> data) => OnNotificationReceived?.Invoke(this, new FirebasePushNotificationDataEventArgs(data));
+
+        internal void Opened(IDictionary<string, object> data) => OnNotificationOpened?.Invoke(this, new FirebasePushNotificationResponseEventArgs(data));
 
         static string TokenFile
         {

@@ -57,7 +57,7 @@ namespace PelsaTix.Tests
 
         protected Store Store => Server.Services.GetRequiredService<Store>();
 
-        protected App Start(string ssID = null) => App = MainActivity.Start(ssID);
+        protected App Start(string argument = null) => App = MainActivity.Start(argument);
 
         protected static void Run(Func<Task> action) => HeadlessPlatform.Run(() => action().WaitAsync(Timeout));
 

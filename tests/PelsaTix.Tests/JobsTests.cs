@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using HeadlessForms;
 using MonkeyCache.FileStore;
+using PelsaTix.Droid;
 using PelsaTix.ViewModels;
 using PelsaTix.Views;
 using Rg.Plugins.Popup.Pages;
@@ -54,7 +55,7 @@ namespace PelsaTix.Tests
                 Start();
                 Page<HomePage>();
             }
-            App.SendOnAppLinkRequestRecieved(new Uri("https://lanvotoandroidapp/job?" + id));
+            MainActivity.OnNewIntent(new Uri("https://lanvotoandroidapp/job?" + id));
             return Page<JobDetailPage>();
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using MonkeyCache.FileStore;
@@ -117,7 +118,7 @@ namespace PelsaTix.Tests
         {
             Start();
             SignIn();
-            MessagingCenter.Send<object, string>(this, "Notif", "ss1001");
+            CrossFirebasePushNotification.OpenNotification(new Dictionary<string, object> { ["ssID"] = "ss1001" });
             Assert.True(WaitFor(JobListShown));
         }
 
@@ -126,19 +127,20 @@ namespace PelsaTix.Tests
         {
             Start();
             SignIn();
-            MessagingCenter.Send<object, string[]>(this, "NotifOpen", new[] { "New jobs", "3 new jobs match Developer jobs", "ss1001" });
+            CrossFirebasePushNotification.ReceiveNotification(new Dictionary<string, object> { ["title"] = "New jobs", ["body"] = "3 new jobs match Developer jobs", ["ssID"] = "ss1001" });
             Assert.True(WaitFor(() => PopupNavigation.Instance.PopupStack.OfType<FauxNotificationPage>().Any()));
             var notification = PopupNavigation.Instance.PopupStack.OfType<FauxNotificationPage>().Single();
-            ((FauxNotificationViewModel)notification.BindingContext).YesCommand.Execute(null);
+            var shown = (FauxNotificationViewModel)notification.BindingContext;
+            Assert.Equal(("New jobs", "3 new jobs match Developer jobs"), (shown.MsgTitle, shown.Message));
+            shown.YesCommand.Execute(null);
             Assert.True(WaitFor(JobListShown));
         }
 
         [Fact]
-        public void DeepLink_OpensTheJobOfItsQuery()
+        public void DeepLink_AsTheStartsArgument_OpensTheJobOfItsQuery()
         {
-            Start();
             var id = Store.Jobs.First().JobID;
-            App.SendOnAppLinkRequestRecieved(new Uri("https://lanvotoandroidapp/job?" + id));
+            Start("https://lanvotoandroidapp/job?" + id);
             Assert.True(WaitFor(() => Shell?.CurrentPage is JobDetailPage));
         }
 
