@@ -30,7 +30,7 @@ namespace Xamarin.CommunityToolkit.Behaviors
         void OnViewBindingContextChanged(object sender, EventArgs e) => BindingContext = View.BindingContext;
     }
 
-    // Validates the attached input's Text when attached and on each change; sets IsValid and the matching style.
+    // Validates the attached input's Text when it loses focus and counts it valid while it has focus; sets IsValid and the matching style.
     public abstract class ValidationBehavior : BaseBehavior<VisualElement>
     {
         public static readonly BindableProperty IsValidProperty = BindableProperty.Create(nameof(IsValid), typeof(bool), typeof(ValidationBehavior), true, BindingMode.OneWayToSource);
@@ -47,7 +47,6 @@ namespace Xamarin.CommunityToolkit.Behaviors
         {
             base.OnAttachedTo(bindable);
             bindable.PropertyChanged += OnViewPropertyChanged;
-            Update();
         }
 
         protected override void OnDetachingFrom(VisualElement bindable)
@@ -58,13 +57,13 @@ namespace Xamarin.CommunityToolkit.Behaviors
 
         void OnViewPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == InputView.TextProperty.PropertyName)
+            if (e.PropertyName == VisualElement.IsFocusedProperty.PropertyName)
                 Update();
         }
 
         void Update()
         {
-            IsValid = Validate((View as InputView)?.Text ?? string.Empty);
+            IsValid = View.IsFocused || Validate((View as InputView)?.Text ?? string.Empty);
             var style = IsValid ? ValidStyle : InvalidStyle;
             if (style != null)
                 View.Style = style;

@@ -204,8 +204,9 @@ namespace PelsaTix.Tests
         {
             Start();
             Assert.True(WaitFor(() => Shell?.CurrentPage is HomePage));
-            var home = (HomeViewModel)Shell.CurrentPage.BindingContext;
-            Run(home.SettingsCommand.ExecuteAsync);
+            var settings = Shell.CurrentPage.ToolbarItems.Single(t => t.Command == ((HomeViewModel)Shell.CurrentPage.BindingContext).SettingsCommand);
+            ((IMenuItemController)settings).Activate();
+            Assert.True(WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is SettingPage));
             var popup = (SettingPage)PopupNavigation.Instance.PopupStack.Last();
             popup.FindByName<RadioButton>("RadioButtonDark").IsChecked = true;
             Assert.Equal("Dark", Preferences.Get("Theme", null));
@@ -272,16 +273,28 @@ namespace PelsaTix.Tests
         }
 
         [Fact]
-        public void Feedback_EmptyOrInvalidFields_ShowTheirErrorsAndSendNothing()
+        public void Feedback_EmptyOrInvalidFields_ShowTheirErrorsOnceLeftAndSendNothing()
         {
             var feedback = Feedback(Activity(), out var email, out var detail);
+            var errors = Tree(Shell.CurrentPage).OfType<Label>().Where(l => l.Text == "Please enter a valid email address." || l.Text == "Please enter a message.").ToList();
+            Assert.Equal(2, errors.Count);
+            Assert.DoesNotContain(errors, l => l.IsVisible);
+
+            // The user enters the e-mail field, types and leaves it: the platform moves the focus.
+            void Focus(bool focused) => email.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, focused);
+            Focus(true);
+            email.Text = "not-an-address";
+            Assert.True(feedback.EmailValid);
+            Focus(false);
+            Assert.True(errors[0].IsVisible);
             detail.Text = "Hello";
             Send(feedback);
-            Assert.False(feedback.EmailValid);
 
-            email.Text = "not-an-address";
+            Focus(true);
+            Assert.True(feedback.EmailValid);
+            email.Text = "";
             Send(feedback);
-            Assert.False(feedback.EmailValid);
+            Assert.True(errors[0].IsVisible);
 
             email.Text = "sam@example.org";
             detail.Text = " ";

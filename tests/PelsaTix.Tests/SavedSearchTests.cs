@@ -197,9 +197,17 @@ namespace PelsaTix.Tests
         public void Edit_LoadsTheSearch_StoresNewKeywordsAndAlert()
         {
             var list = OpenList();
+            // The threads that change the options the page shows, from the page's push on.
+            var threads = new List<int>();
+            Shell.DescendantAdded += (s, e) =>
+            {
+                if (e.Element is EditSavedSearchPage added)
+                    ((EditSavedSearchViewModel)added.BindingContext).SearchOptions.CollectionChanged += (o, a) => threads.Add(Environment.CurrentManagedThreadId);
+            };
             var page = Open<EditSavedSearchPage>(() => list.SavedSearchEdit.ExecuteAsync(list.SavedSearches.Single()));
             var edit = (EditSavedSearchViewModel)page.BindingContext;
-            Assert.True(WaitFor(() => edit.SearchOptions.Count == 5));
+            Assert.True(WaitFor(() => edit.SearchOptions.Count == 5 && threads.Count > 0));
+            Assert.All(threads, id => Assert.Equal(Environment.CurrentManagedThreadId, id));
             Assert.Equal("developer", page.FindByName<Entry>("NewKeywords").Text);
 
             page.FindByName<Entry>("NewKeywords").Text = "engineer";
@@ -253,12 +261,13 @@ namespace PelsaTix.Tests
         }
 
         [Fact]
-        public void AddWithoutAName_IsNotSaved()
+        public void AddWithoutAName_IsNotSaved_AndOnlyThenSaysANameIsRequired()
         {
             var list = OpenList();
             var page = Open<AddSavedSearchPage>(() => list.AddCommand.ExecuteAsync());
             var add = (AddSavedSearchViewModel)page.BindingContext;
             page.FindByName<Entry>("NewSearchName").Text = "   ";
+            Assert.True(add.SearchNameValid);
 
             Run(() => add.AddSearchCommand.ExecuteAsync());
             Pump(1500);

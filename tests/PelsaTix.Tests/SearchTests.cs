@@ -148,6 +148,28 @@ namespace PelsaTix.Tests
         }
 
         [Fact]
+        public void ClearAllSavedJobs_AfterAJobWasOpened_ResultsShowNoneSaved()
+        {
+            var results = Search(Home(), "", "");
+            var saved = results.Items.Single(j => j.Id == "100101");
+            results.SaveJob.ExecuteAsync(saved);
+            results.JobTapped.ExecuteAsync(results.Items.Single(j => j.Id == "100102"));
+            Showing<JobDetailPage>();
+            Back();
+            Assert.True(WaitFor(() => Shell.CurrentPage is JobListPage && saved.IsSaved));
+
+            var searchTab = Shell.CurrentItem.CurrentItem;
+            Shell.CurrentItem.CurrentItem = Shell.CurrentItem.Items.Single(tab => tab.Title == "Activity");
+            Run(((ConnectViewModel)Showing<ConnectPage>().BindingContext).SavedJobsCommand.ExecuteAsync);
+            var savedJobs = Showing<SavedJobsPage>();
+            Assert.True(WaitFor(() => ((SavedJobsViewModel)savedJobs.BindingContext).SavedJobs.Count == 1));
+            Tap((View)((Grid)Shell.GetTitleView(savedJobs)).Children[1]);
+            Assert.True(WaitFor(() => !Barrel.Current.Exists("SavedJobs")));
+            Shell.CurrentItem.CurrentItem = searchTab;
+            Assert.True(WaitFor(() => Shell.CurrentPage is JobListPage && results.Items.All(j => !j.IsSaved)));
+        }
+
+        [Fact]
         public void Refine_SearchesAgainWithTheChangedCriteria()
         {
             var results = Search(Home(), "", "");
@@ -166,6 +188,10 @@ namespace PelsaTix.Tests
 
             Assert.NotSame(results, refined);
             Assert.Equal(Recent("GBR").Count(j => j.PrimaryIndustryID == healthcare || j.SecondaryIndustryID == healthcare), refined.Items.Count);
+
+            Run(() => Shell.Navigation.PopToRootAsync());
+            var home = (HomeViewModel)Home().BindingContext;
+            Assert.True(WaitFor(() => home.IndustryTxt == "1 industry"));
         }
 
         [Fact]

@@ -273,7 +273,7 @@ namespace PelsaTix.ViewModels
             EmailAlertActive = true;
         }
 
-        bool _searchNameValid;
+        bool _searchNameValid = true;
 
         public bool SearchNameValid
         {

@@ -260,9 +260,9 @@ namespace PelsaTix.ViewModels
             // entries it builds in SearchListModel.
             GetLists();
 
-            // Runs on a pool thread and is not awaited, so the saved selections may be applied
+            // Queued on the main thread and not awaited, so the saved selections are applied
             // after the constructor returns.
-            Task.Run(() => PerformInitTasks(id));
+            Device.BeginInvokeOnMainThread(() => PerformInitTasks(id));
             SalaryOpen = false;
             EmailAlertChange = false;
 

@@ -224,6 +224,13 @@ namespace PelsaTix.ViewModels
         public void OnAppearing()
         {
 
+            if (!Barrel.Current.Exists("SavedJobs") && Items.Count > 0 && AllSavedJobs.Count > 0)
+            {
+                GetSavedJobs();
+
+                Items = new ObservableCollection<JobItem>(Items.Select(c => { c.IsSaved = false; return c; }).ToList());
+            }
+
             if (SelectedItem != null)
             {
                 GetSavedJobs();
@@ -234,13 +241,6 @@ namespace PelsaTix.ViewModels
 
 
                 selectedJob.IsSaved = AllSavedJobs.Where(x => x.Id == SelectedItem.Id).SingleOrDefault() != null;
-            }
-
-            if (!Barrel.Current.Exists("SavedJobs") && Items.Count > 0 && AllSavedJobs.Count > 0)
-            {
-                GetSavedJobs();
-
-                Items = new ObservableCollection<JobItem>(Items.Select(c => { c.IsSaved = false; return c; }).ToList());
             }
 
             // AppliedJobId is read and then emptied straight away, so an application is applied to
