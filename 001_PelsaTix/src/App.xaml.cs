@@ -258,7 +258,7 @@ namespace PelsaTix
                         request.Headers.Add("x-jsauth", authTokens);
                     }
 
-                    result = SendRequest(request);
+                    result = await Task.Run(() => SendRequest(request));
                 }
 
                 if (!string.IsNullOrEmpty(result))
@@ -266,7 +266,14 @@ namespace PelsaTix
                     using (MemoryStream stream = new MemoryStream(new UTF8Encoding().GetBytes(result)))
                     {
                         DataContractSerializer ser = new DataContractSerializer(typeof(bool));
-                        bool registered = (bool)ser.ReadObject(stream);
+                        try
+                        {
+                            bool registered = (bool)ser.ReadObject(stream);
+                        }
+                        catch (SerializationException)
+                        {
+                            // the registration result is not used
+                        }
                     }
                 }
             }
