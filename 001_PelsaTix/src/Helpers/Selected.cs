@@ -58,7 +58,7 @@ namespace PelsaTix.Helpers
             }
 
             // Only these ids get the highlight; any other id leaves the tab in its reset state.
-            if (view.Id == "Search")
+            if (view.StyleId == "Search")
             {
                 view.IsSelected = true;
                 view.BackgroundColor = Color.FromHex("#FFF2E6");
@@ -66,7 +66,7 @@ namespace PelsaTix.Helpers
          
                 ((view.Children[0] as StackLayout).Children[1] as Label).TextColor = Color.FromHex("#ee7900");
             }
-            else if (view.Id == "CompanyPageMenu")
+            else if (view.StyleId == "CompanyPageMenu")
             {
                 view.IsSelected = true;
                 view.BackgroundColor = Color.FromHex("#FFF2E6");
@@ -74,7 +74,7 @@ namespace PelsaTix.Helpers
    
                 ((view.Children[0] as StackLayout).Children[1] as Label).TextColor = Color.FromHex("#ee7900");
             }
-            else if (view.Id == "JobAlertsMenu")
+            else if (view.StyleId == "JobAlertsMenu")
             {
                 view.IsSelected = true;
                 view.BackgroundColor = Color.FromHex("#FFF2E6");
@@ -82,14 +82,14 @@ namespace PelsaTix.Helpers
            
                 ((view.Children[0] as StackLayout).Children[1] as Label).TextColor = Color.FromHex("#ee7900");
             }
-            else if (view.Id == "Profile")
+            else if (view.StyleId == "Profile")
             {
                 view.IsSelected = true;
                 ((view.Children[0] as StackLayout).Children[0] as FFImageLoading.Forms.CachedImage).Source = (view.Children[0] as StackLayout).Children[0].ClassId + "Orange";
                 view.BackgroundColor = Color.FromHex("#FFF2E6");             
                 ((view.Children[0] as StackLayout).Children[1] as Label).TextColor = Color.FromHex("#ee7900");
             }
-            else if (view.Id == "SignInMenu")
+            else if (view.StyleId == "SignInMenu")
             {
                 view.IsSelected = true;
                 ((view.Children[0] as StackLayout).Children[0] as FFImageLoading.Forms.CachedImage).Source = (view.Children[0] as StackLayout).Children[0].ClassId + "Orange";
@@ -105,7 +105,7 @@ namespace PelsaTix.Helpers
         public static void SetSelectedBottomItem(StackLayout view)
         {
             SetSelectedItem();
-            if (view.Id == "HomeBottom")
+            if (view.StyleId == "HomeBottom")
             {
                 ((MasterPage)Application.Current.MainPage).pageNavigation.PopToRootAsync();
             }
