@@ -27,7 +27,7 @@ namespace PelsaTix.Models {
             this.Location = j.Location;
             this.Salary = j.Salary;
             this.Description = j.JobDescription;
-            this.Posted = DateTime.ParseExact(j.PostedDate, "dd/MM/yyyy HH:mm:ss", null);
+            this.Posted = DateTime.ParseExact(j.PostedDate, "dd/MM/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
 			this.PostedString = GetJobPostedString(Posted);
             this.Company = j.CompanyName;
             this.AlreadyApplied = j.AlreadyApplied;
