@@ -245,6 +245,28 @@ namespace PelsaTix.Tests
             Assert.Equal(Recent("GBR").Count(), results.SearchResult.Config.JobCount);
         }
 
+        // The service's dates are Gregorian whatever calendar the phone's language uses.
+        [Fact]
+        public void EmptySearch_OnAThaiPhone_ShowsHowLongAgoEachJobWasPosted()
+        {
+            var home = Home();
+            var phone = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("th-TH");
+            try
+            {
+                var results = Search(home, "", "");
+                var job = results.Items.Single(j => j.Id == "100101");
+                Assert.Equal("3h", job.PostedString);
+                results.JobTapped.ExecuteAsync(job);
+                var detail = Showing<JobDetailPage>();
+                Assert.True(WaitFor(() => detail.FindByName<Label>("posted").Text == "Today"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = phone;
+            }
+        }
+
         [Fact]
         public void NoMatch_ShowsTheNoJobsView()
         {

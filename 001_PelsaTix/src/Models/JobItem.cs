@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using System.Runtime.CompilerServices;
 using com.lanvoto.jobSearchService;
 using PelsaTix.Resources.TextResourcing;
@@ -50,9 +51,9 @@ namespace PelsaTix.Models
                 }
                 ShowImg = true;
             }
-            // Throws FormatException unless the text matches exactly. With a null provider, the
-            // "/" and ":" separators come from the current culture.
-            Posted = DateTime.ParseExact(j.PostedDate, "dd/MM/yyyy HH:mm:ss", null);
+            // Throws FormatException unless the text matches exactly. With the invariant culture,
+            // the "/" and ":" separators are literal.
+            Posted = DateTime.ParseExact(j.PostedDate, "dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
             PostedString = GetJobPostedString(Posted);
         }
 
@@ -74,7 +75,7 @@ namespace PelsaTix.Models
                 Img = "https://assets.lanvoto.com/" + j.ListingImage.Replace("LISTING", "DETAIL");
                 ShowImg = true;
             }
-            Posted = DateTime.ParseExact(j.PostedDate, "dd/MM/yyyy HH:mm:ss", null);
+            Posted = DateTime.ParseExact(j.PostedDate, "dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
             PostedString = GetJobPostedString(Posted);
         }
 
