@@ -51,7 +51,7 @@ namespace PelsaTix.Models
 			string s_posted = "";
 			if (diff.Hours <= 1 && diff.Days == 0)
 			{
-				s_posted = diff.Minutes.ToString() + "m";
+				s_posted = ((int)diff.TotalMinutes).ToString() + "m";
 			}
 			else if (diff.Hours <= 24 && diff.Days == 0)
 			{
