@@ -181,7 +181,7 @@ namespace PelsaTix.Resources.Custom
         /// Two-way, defaulting to 0, so a tapped star writes back to the bound source.
         /// </summary>
         public static BindableProperty RatingProperty = BindableProperty.Create("Rating", typeof(int), typeof(StarsControl), 0,
-            BindingMode.TwoWay);
+            BindingMode.TwoWay, propertyChanged: (bindable, oldValue, newValue) => ((StarsControl)bindable).Stepper((int)newValue));
 
         public int Rating
         {
@@ -191,8 +191,8 @@ namespace PelsaTix.Resources.Custom
             }
             set
             {
-                // Star glyphs are refreshed only through this setter; values set directly through
-                // the bindable property skip Stepper.
+                // Star glyphs are also refreshed by the property-changed callback, so values set
+                // directly through the bindable property run Stepper too.
                 SetValue(RatingProperty, value);
                 Stepper(value);
             }
