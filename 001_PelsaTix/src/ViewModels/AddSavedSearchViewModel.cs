@@ -267,7 +267,6 @@ namespace PelsaTix.ViewModels
             EmailSelectCommand = new AsyncCommand<Models.SelectableItem>(SelectEmailAlert);
 
             GetLists();
-            SetSelected();
 
             IsEdit = false;
             EmailAlertActive = true;
@@ -399,6 +398,8 @@ namespace PelsaTix.ViewModels
             SearchListModel.Add(new Models.SearchListModel(new List<Models.SelectableItem>(PostedList), "Posted", MultiItemSelectListViewModel.EnumInputType.SingleRequired, false, MultiItemSelectListViewModel.EnumListType.Posted));
             SearchListModel.Add(new Models.SearchListModel(new List<Models.SelectableItem>(SortList), "Sort By", MultiItemSelectListViewModel.EnumInputType.SingleRequired, false, MultiItemSelectListViewModel.EnumListType.Sort));
             SearchListModel.Add(new Models.SearchListModel(new List<Models.SelectableItem>(EmailAlertList), "Email Alert", MultiItemSelectListViewModel.EnumInputType.SingleRequired, false, MultiItemSelectListViewModel.EnumListType.Email));
+
+            SetSelected();
         }
 
         private List<Models.SelectableItem> SetProxToSelect()
@@ -472,8 +473,8 @@ namespace PelsaTix.ViewModels
 
         /// <summary>
         /// This must run after GetLists has filled SearchListModel, because every
-        /// SingleOrDefault().SelectableItems below dereferences it. GetLists finishes before the
-        /// constructor reaches this call only when the cached data lets it run without awaiting.
+        /// SingleOrDefault().SelectableItems below dereferences it. GetLists calls it once that
+        /// list is built.
         /// </summary>
         public void SetSelected()
         {
@@ -875,7 +876,7 @@ namespace PelsaTix.ViewModels
                     SavedSearchData.Posted = p.SelectableItems.Where(x => x.Selected).SingleOrDefault().Id;
                     break;
                 case MultiItemSelectListViewModel.EnumListType.JobType:
-                    SavedSearchData.JobType = p.SelectableItems.Where(x => x.Selected).SingleOrDefault().Id;
+                    SavedSearchData.JobType = p.SelectableItems.Where(x => x.Selected).SingleOrDefault()?.Id;
                     break;
                 case MultiItemSelectListViewModel.EnumListType.Email:
                     SavedSearchData.EmailAlert = int.Parse(p.SelectableItems.Where(x => x.Selected).SingleOrDefault().Id);
@@ -1203,10 +1204,10 @@ namespace PelsaTix.ViewModels
         }
         public void AddSavedSearch(SavedSearchItem Model)
         {
-            // Everything below runs as one queued action on the UI thread, and this method returns
+            // Everything below runs as one queued action on a background thread, and this method returns
             // as soon as it is queued. The one-second delay in OnAddSearch therefore does not wait
             // for the request to finish.
-            Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
+            Task.Run(() =>
             {
                 string resString = null;
 
