@@ -30,7 +30,7 @@ namespace PelsaTix.ViewModels
             if (LoggedIn)
             {
                 // The CV list is fetched on a separate task so the constructor does not wait on up
-                // to three network attempts; results are added to CvList from that task.
+                // to three network attempts; results are added to CvList on the main thread.
                 var t = new System.Threading.Tasks.Task(() =>
                 {
                     // An empty name is passed when no CV is attached yet, so no list entry is
@@ -259,7 +259,8 @@ namespace PelsaTix.ViewModels
                         {
                             // Each CVModel receives the attached CV's name, so the model itself
                             // can work out whether it should start as selected.
-                            CvList.Add(new CVModel(CVitem, SelectedCVName));
+                            var cvModel = new CVModel(CVitem, SelectedCVName);
+                            MainThread.BeginInvokeOnMainThread(() => CvList.Add(cvModel));
 
                         }
                     }
