@@ -2,6 +2,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 
 namespace Xamarin.Essentials
 {
@@ -72,6 +73,8 @@ namespace Xamarin.Essentials
             else
                 action();
         }
+
+        public static Task InvokeOnMainThreadAsync(Action action) => Xamarin.Forms.Device.InvokeOnMainThreadAsync(action);
     }
 
     public static class Permissions

@@ -273,14 +273,17 @@ namespace PelsaTix.ViewModels
                         response = (CVItem[])deserializer.ReadObject(memStream);
                     }
 
-                    foreach (var item in response.ToList<CVItem>().OrderByDescending(x => x.CVDate))
+                    await MainThread.InvokeOnMainThreadAsync(() =>
                     {
-                        if (item != null)
-                            CvList.Add(new CVModel(item));
-                    }
+                        foreach (var item in response.ToList<CVItem>().OrderByDescending(x => x.CVDate))
+                        {
+                            if (item != null)
+                                CvList.Add(new CVModel(item));
+                        }
 
-                    if (CvList.Count > 0)
-                        HasCV = true;
+                        if (CvList.Count > 0)
+                            HasCV = true;
+                    });
                 }
             }
             catch(Exception ex)
