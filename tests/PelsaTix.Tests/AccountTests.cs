@@ -97,8 +97,8 @@ namespace PelsaTix.Tests
             Store.Applications.Add(new JobBoardServer.Application { ApplicationID = 1, Email = Email, Date = DateTime.Now, Post = new JobBoardServer.JobAppFormPost { JobID = Store.Jobs[0].JobID } });
             var activity = SignedIn();
 
-            Assert.Equal(new[] { "0", "1", "2", "1", "1", "1" },
-                new[] { activity.SavedJobCount, activity.SearchHistoryCount, activity.CVCount, activity.SavedSearchCount, activity.NotifCount, activity.AppCount });
+            string[] counts = { "0", "1", "2", "1", "1", "1" };
+            Assert.True(WaitFor(() => counts.SequenceEqual(new[] { activity.SavedJobCount, activity.SearchHistoryCount, activity.CVCount, activity.SavedSearchCount, activity.NotifCount, activity.AppCount })));
             var rows = new (AsyncCommandLike Command, Type Page)[]
             {
                 (activity.SavedJobsCommand.ExecuteAsync, typeof(SavedJobsPage)), (activity.SearchHistoryCommand.ExecuteAsync, typeof(SearchHistoryPage)),

@@ -374,7 +374,7 @@ namespace PelsaTix.ViewModels
                     request.Headers.Add("x-jsauth", xJsAuth);
                     request.Timeout = 30 * 1000;
 
-                    fetchData = SendRequest(request);
+                    fetchData = await Task.Run(() => SendRequest(request));
                 }
 
                 // An empty or null reply leaves AppCount at the "0" set by GetCounts.
@@ -440,7 +440,7 @@ namespace PelsaTix.ViewModels
                     request.Headers.Add("x-jsauth", xJsAuth);
                     request.Timeout = 30 * 1000;
 
-                    fetchData = SendRequest(request);
+                    fetchData = await Task.Run(() => SendRequest(request));
                 }
 
                 if (!string.IsNullOrEmpty(fetchData))
@@ -506,7 +506,7 @@ namespace PelsaTix.ViewModels
                     request.Headers.Add("x-jsauth", xJsAuth);
                     request.Timeout = 30 * 1000;
 
-                    fetchData = SendRequest(request);
+                    fetchData = await Task.Run(() => SendRequest(request));
                 }
 
                 if (!string.IsNullOrEmpty(fetchData))
