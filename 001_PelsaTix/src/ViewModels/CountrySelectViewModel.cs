@@ -63,6 +63,8 @@ namespace PelsaTix.ViewModels
         /// </summary>
         private async void GetCountries()
         {
+            try
+            {
             // get the default search params, storing them locally if not already cached
             string CachedSearch = Barrel.Current.Get<string>("DataList");
             ConfigData cd = null;
@@ -83,6 +85,11 @@ namespace PelsaTix.ViewModels
             // Preselects the country whose CountryCode3 equals the cached "countryCode". It stays
             // null when no code is cached or none matches.
             SelectedCountry = FullCountryList.Where(c => c.CountryCode3 == currentCC).FirstOrDefault();
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Debug.WriteLine(ex);
+            }
         }
 
         /// <summary>
@@ -91,6 +98,10 @@ namespace PelsaTix.ViewModels
         /// </summary>
         private async Task SearchCountries(string text)
         {
+            if (FullCountryList == null)
+            {
+                return;
+            }
             if (string.IsNullOrEmpty(text))
             {
                 CountryList = FullCountryList;
