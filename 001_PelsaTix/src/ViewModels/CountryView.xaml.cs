@@ -121,16 +121,23 @@ namespace PelsaTix.ViewModels
             }
             // Sorted once by name. CountryList starts as a separate copy so that searching
             // replaces CountryList and leaves the full list intact.
+            Device.BeginInvokeOnMainThread(() =>
+            {
             FullCountryList = new ObservableCollection<Country>(dataList.Countries.OrderBy(x => x.CountryName));
             CountryList = new ObservableCollection<Country>(FullCountryList);
             // Preselects the country whose three-letter code matches the cached "countryCode".
             // FirstOrDefault takes the first match and gives null when there is none.
             var currentCC = Barrel.Current.Get<string>("countryCode");
             SelectedCountry = FullCountryList.Where(c => c.CountryCode3 == currentCC).FirstOrDefault();
+            });
         }
 
         private async Task SearchCountries(string text)
         {
+            if (FullCountryList == null)
+            {
+                return;
+            }
             // Null or empty text restores the full list itself rather than a copy.
             if (string.IsNullOrEmpty(text))
             {
