@@ -34,7 +34,7 @@ namespace PelsaTix.ViewModels
             QList = new ObservableCollection<FAQItem>();
             Title = topic.TopicTitle;
             // Fetch runs on a separate task so the constructor returns at once; QList items are
-            // then added off the UI thread.
+            // then added on the UI thread.
             new Task(() =>
             {
                 GetItem(topic.TopicID.ToString());
@@ -80,7 +80,7 @@ namespace PelsaTix.ViewModels
                         // Null entries in the returned array are dropped.
                         if (item != null)
                         {
-                            QList.Add(item);
+                            Essentials.MainThread.BeginInvokeOnMainThread(() => QList.Add(item));
                         }
                     }
                 }
