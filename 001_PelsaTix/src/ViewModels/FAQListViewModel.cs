@@ -83,8 +83,8 @@ namespace PelsaTix.ViewModels
             IsBusy = true;
             FAQList = new ObservableCollection<FAQTopic>();
             FAQItems = new ObservableCollection<FAQCustom>();
-            // Loading starts on a worker thread so the constructor returns at once; the work
-            // itself is marshalled back to the main thread inside GetList.
+            // Loading starts on a worker thread so the constructor returns at once; only the
+            // UI updates are marshalled back to the main thread inside GetList.
             var task = new Task(() => { GetList(); });
             task.Start();
 
@@ -120,8 +120,8 @@ namespace PelsaTix.ViewModels
         }
 
         /// <summary>
-        /// Every request here, and each GetItem call per topic, runs synchronously on the main
-        /// thread, so the UI waits until every topic has loaded.
+        /// Every request here, and each GetItem call per topic, runs on a background thread;
+        /// only the results are passed to the main thread.
         /// </summary>
         public async void GetList()
         {
@@ -131,7 +131,7 @@ namespace PelsaTix.ViewModels
             string responseXml = null;
             string serviceUrl = $"https://www.jobboard.example/services/FAQService.svc/List?platformType={platformType}";
 
-            Device.BeginInvokeOnMainThread(() => {
+            await Task.Run(() => {
                 try
                 {
                     // Up to three attempts, stopping at the first non-null response; a
@@ -154,11 +154,18 @@ namespace PelsaTix.ViewModels
                     FAQTopic[] responseObj;
 
                     // The reply is parsed as a DataContract array of FAQTopic; malformed XML
-                    // throws here, outside the try block.
-                    using (MemoryStream ms = new MemoryStream(new UTF8Encoding().GetBytes(responseXml)))
+                    // yields an empty list.
+                    try
                     {
-                        var dcs = new DataContractSerializer(typeof(FAQTopic[]));
-                        responseObj = (FAQTopic[])dcs.ReadObject(ms);
+                        using (MemoryStream ms = new MemoryStream(new UTF8Encoding().GetBytes(responseXml)))
+                        {
+                            var dcs = new DataContractSerializer(typeof(FAQTopic[]));
+                            responseObj = (FAQTopic[])dcs.ReadObject(ms);
+                        }
+                    }
+                    catch (SerializationException)
+                    {
+                        responseObj = new FAQTopic[0];
                     }
 
                     foreach (var r in responseObj)
@@ -176,22 +183,25 @@ namespace PelsaTix.ViewModels
 
                             // Topic 6 is shown as Tips instead of in FAQItems; if several topics
                             // have id 6, the last one wins.
-                            if (item.Id == 6)
+                            Device.BeginInvokeOnMainThread(() =>
                             {
-                                Tips = item;
-                                ShowTips = true;
-                            }
-                            else
-                            {
-                                FAQItems.Add(item);
-                            }
+                                if (item.Id == 6)
+                                {
+                                    Tips = item;
+                                    ShowTips = true;
+                                }
+                                else
+                                {
+                                    FAQItems.Add(item);
+                                }
+                            });
                         }
                     }
                 }
 
                 // Cleared even when no response came back, so an empty list shows instead of a
                 // spinner that never stops.
-                IsBusy = false;
+                Device.BeginInvokeOnMainThread(() => IsBusy = false);
             });
         }
 
