@@ -217,6 +217,13 @@ namespace PelsaTix.ViewModels
                 BtnTap = true;
                 return;
             }
+            catch (System.Xml.XmlException xmlEx)
+            {
+                Console.WriteLine(xmlEx.Message);
+                LoginFailed = true;
+                BtnTap = true;
+                return;
+            }
         }
 
         /// <summary>
@@ -293,7 +300,14 @@ namespace PelsaTix.ViewModels
                 {
                     DataContractSerializer serializer = new DataContractSerializer(typeof(bool));
 
-                    result = (bool)serializer.ReadObject(stream);
+                    try
+                    {
+                        result = (bool)serializer.ReadObject(stream);
+                    }
+                    catch (SerializationException serEx)
+                    {
+                        Console.WriteLine(serEx.Message);
+                    }
                 }
             }
         }
