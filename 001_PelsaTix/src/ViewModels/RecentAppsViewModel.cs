@@ -86,7 +86,7 @@ namespace PelsaTix.ViewModels
         public async void GetAppList()
         {
             // Cleared first so that repeat appearances do not add duplicates.
-            AppList.Clear();
+            MainThread.BeginInvokeOnMainThread(() => AppList.Clear());
 
             string sessSalt = null;
             string session = Preferences.Get("sessionID", string.Empty);
@@ -139,11 +139,11 @@ namespace PelsaTix.ViewModels
                     }
 
                     // Sorted by application date, newest first. Null entries are skipped.
-                    foreach (var job in jobs.ToList().OrderByDescending(x => x.ApplicationDate))
+                    foreach (var job in jobs.ToList().Where(x => x != null).OrderByDescending(x => x.ApplicationDate))
                     {
                         if (job != null)
                         {
-                            AppList.Add(new RecentAppModel(job));
+                            MainThread.BeginInvokeOnMainThread(() => AppList.Add(new RecentAppModel(job)));
                            
                         }
                     }
@@ -156,11 +156,14 @@ namespace PelsaTix.ViewModels
 
             // HasApps is only ever set true here. An empty result leaves the earlier value in
             // place.
-            if (AppList.Count > 0)
+            MainThread.BeginInvokeOnMainThread(() =>
             {
-                HasApps = true;
-            }
-            IsBusy = false;
+                if (AppList.Count > 0)
+                {
+                    HasApps = true;
+                }
+                IsBusy = false;
+            });
             
         }
     }
