@@ -105,8 +105,7 @@ namespace PelsaTix.ViewModels
             IsBusy = true;
             base.OnAppearing();
 
-            var task = new Task(GetSavedJobs);
-            task.Start();
+            Device.BeginInvokeOnMainThread(GetSavedJobs);
         }
 
         public void OnDisappearing()
@@ -114,8 +113,8 @@ namespace PelsaTix.ViewModels
         }
 
         /// <summary>
-        /// Runs on a worker thread started by OnAppearing, so SavedJobs and the flags are assigned
-        /// off the UI thread. Exceptions from this async void method are not seen by the caller.
+        /// Queued on the UI thread by OnAppearing, so SavedJobs and the flags are assigned
+        /// on the UI thread. Exceptions from this async void method are not seen by the caller.
         /// </summary>
         private async void GetSavedJobs()
         {
