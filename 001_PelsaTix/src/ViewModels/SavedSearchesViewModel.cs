@@ -26,6 +26,8 @@ namespace PelsaTix.ViewModels
         private ObservableCollection<SavedSearch> _savedSearches = new ObservableCollection<SavedSearch>();
         public ObservableCollection<SavedSearch> SavedSearches { get { return _savedSearches; } set { _savedSearches = value; OnPropertyChanged(); } }
 
+        private int _loadVersion;
+
         private ObservableCollection<SavedSearch> _savedSearchesNotifs = new ObservableCollection<SavedSearch>();
         public ObservableCollection<SavedSearch> SavedSearchesNotifs { get { return _savedSearchesNotifs; } set { _savedSearchesNotifs = value; OnPropertyChanged(); } }
 
@@ -93,8 +95,7 @@ namespace PelsaTix.ViewModels
             SavedSearches = new ObservableCollection<SavedSearch>();
             SavedSearchesNotifs = new ObservableCollection<SavedSearch>();
             IsBusy = true;
-            Task task = new Task(GetSavedSearches);
-            task.Start();
+            GetSavedSearches();
             base.OnAppearing();
         }
 
@@ -131,7 +132,7 @@ namespace PelsaTix.ViewModels
                     EmptyList = false;
                 if (SavedSearchesNotifs.Count == 0)
                     EmptyNotifList = false;
-                RemoveSavedSearch(item.Id);
+                await Task.Run(() => RemoveSavedSearch(item.Id));
             }
             else
             {
@@ -342,7 +343,8 @@ namespace PelsaTix.ViewModels
                     {
                         if (SavedSearches[i].Selected)
                         {
-                            RemoveSavedSearch(SavedSearches[i].Id);
+                            var id = SavedSearches[i].Id;
+                            _ = Task.Run(() => RemoveSavedSearch(id));
                             SavedSearches.RemoveAt(i);
                         }
                     }
@@ -369,7 +371,7 @@ namespace PelsaTix.ViewModels
                         // from the alert list.
                         i.Selected = false;
                         SavedSearches.Remove(i);
-                        RemoveSavedSearch(i.Id);
+                        _ = Task.Run(() => RemoveSavedSearch(i.Id));
                         i.Selected = true;
                     }
                     for (int i = SavedSearchesNotifs.Count - 1; i >= 0; i--)
@@ -396,12 +398,13 @@ namespace PelsaTix.ViewModels
         }
 
         /// <summary>
-        /// Runs on a task started from OnAppearing, so it fills the collections off the calling
-        /// thread. As async void, nothing can await it, and the try/catch here is the only thing
-        /// that handles its failures.
+        /// Called from OnAppearing; the requests run on a background task and the collections are
+        /// filled on the calling thread. As async void, nothing can await it, and the try/catch
+        /// here is the only thing that handles its failures.
         /// </summary>
         public async void GetSavedSearches()
         {
+            int version = ++_loadVersion;
             try
             {
                 SavedSearches.Clear();
@@ -436,16 +439,23 @@ namespace PelsaTix.ViewModels
 
                 //request loop - sends request and reads response, retries up to 3 times
 
-                for (int loop = 0; (postJson == null) && (loop < 3); loop++)
+                postJson = await Task.Run(() =>
                 {
-                    HttpWebRequest req = (HttpWebRequest)WebRequest.Create(webUrl);
-                    req.Headers.Add("x-jsclient", ClientId);
-                    req.Headers.Add("x-jsauth", APIAuthHeader);
+                    String json = null;
+                    for (int loop = 0; (json == null) && (loop < 3); loop++)
+                    {
+                        HttpWebRequest req = (HttpWebRequest)WebRequest.Create(webUrl);
+                        req.Headers.Add("x-jsclient", ClientId);
+                        req.Headers.Add("x-jsauth", APIAuthHeader);
 
-                    req.Timeout = 30000;
+                        req.Timeout = 30000;
 
-                    postJson = SendRequest(req);
-                }
+                        json = SendRequest(req);
+                    }
+                    return json;
+                });
+                if (version != _loadVersion)
+                    return;
 
                 // A null or empty body leaves both lists empty and skips GetNotifList entirely.
                 if (!string.IsNullOrEmpty(postJson))
@@ -472,6 +482,8 @@ namespace PelsaTix.ViewModels
                     Order = SortListViewModel.EnumOrder.Desc;
                     Type = SortListViewModel.EnumSortType.Date;
                     await Task.Delay(300);
+                    if (version != _loadVersion)
+                        return;
                     // The alert list is built from the same SavedSearch instances held in
                     // SavedSearches. A change to an item's Selected or ShowNormal therefore shows
                     // in both tabs.
