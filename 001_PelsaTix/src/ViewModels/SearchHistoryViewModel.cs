@@ -82,39 +82,50 @@ namespace PelsaTix.ViewModels
 
         private async void GetSearchHistory()
         {
-            // Replaced before the cache check so a missing entry leaves an empty list, which sets
+            // Starts as an empty list so a missing entry leaves an empty list, which sets
             // HasHistory to false below.
-            SearchHistory = new ObservableCollection<SearchHistoryModel>();
             List<SearchHistoryModel> OrderedHistoryList = new List<SearchHistoryModel>();
 
-            if (Barrel.Current.Exists(key: "SearchHistory"))
+            try
             {
-                // The cached value is an XML string written by DataContractSerializer, not JSON,
-                // so it must be read with the same serializer and type.
-                string HistoryBarrel = Barrel.Current.Get<string>(key: "SearchHistory");
-                List<SearchHistoryModel> HistoryList;
-                using (var stream = new MemoryStream(new UTF8Encoding().GetBytes(HistoryBarrel)))
+                if (Barrel.Current.Exists(key: "SearchHistory"))
                 {
-                    var dataContractSerializer = new System.Runtime.Serialization.DataContractSerializer(typeof(List<SearchHistoryModel>));
-                    HistoryList = (List<SearchHistoryModel>)dataContractSerializer.ReadObject(stream);
+                    // The cached value is an XML string written by DataContractSerializer, not JSON,
+                    // so it must be read with the same serializer and type.
+                    string HistoryBarrel = Barrel.Current.Get<string>(key: "SearchHistory");
+                    List<SearchHistoryModel> HistoryList;
+                    using (var stream = new MemoryStream(new UTF8Encoding().GetBytes(HistoryBarrel)))
+                    {
+                        var dataContractSerializer = new System.Runtime.Serialization.DataContractSerializer(typeof(List<SearchHistoryModel>));
+                        HistoryList = (List<SearchHistoryModel>)dataContractSerializer.ReadObject(stream);
+                    }
+
+                    // Sorted by SearchDate descending so the newest search is shown first, whatever
+                    // order the cache stored.
+                    OrderedHistoryList = HistoryList.OrderByDescending(x => x.SearchDate).ToList();
+                }
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Debug.WriteLine(ex);
+                OrderedHistoryList = new List<SearchHistoryModel>();
+            }
+
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                SearchHistory = new ObservableCollection<SearchHistoryModel>(OrderedHistoryList);
+
+                if (SearchHistory.Count > 0)
+                {
+                    HasHistory = true;
+                }
+                else
+                {
+                    HasHistory = false;
                 }
 
-                // Sorted by SearchDate descending so the newest search is shown first, whatever
-                // order the cache stored.
-                OrderedHistoryList = HistoryList.OrderByDescending(x => x.SearchDate).ToList();
-                SearchHistory = new ObservableCollection<SearchHistoryModel>(OrderedHistoryList);
-            }
-
-            if (SearchHistory.Count > 0)
-            {
-                HasHistory = true;
-            }
-            else
-            {
-                HasHistory = false;
-            }            
-
-            IsBusy = false;
+                IsBusy = false;
+            });
         }
 
         public void ClearSearchHistory()
