@@ -200,6 +200,20 @@ namespace PelsaTix.Tests
         }
 
         [Fact]
+        public void Settings_DeleteAccount_RefusedByTheServer_KeepsTheUserSignedIn()
+        {
+            var page = Open<SettingsPage>(SignedIn().SettingsCommand.ExecuteAsync);
+            var settings = (SettingsViewModel)page.BindingContext;
+            Store.Sessions.Clear();
+
+            Tap(page, 1);
+
+            Assert.True(WaitFor(() => HeadlessPlatform.Shown.OfType<Rg.Plugins.Popup.Pages.PopupPage>().Any(p => ((p.Content as Frame)?.Content as Label)?.Text == "Account removal failed")));
+            Assert.True(settings.LoggedIn);
+            Assert.Contains(Store.Accounts, a => a.Email == Email);
+        }
+
+        [Fact]
         public void Theme_PopupAndThemePage_StoreAndApplyIt_SystemFollowsTheDevice()
         {
             Start();

@@ -109,19 +109,31 @@ namespace PelsaTix.ViewModels
                     request.Timeout = 30000;
                     securePagerResult = SendRequest(request);
                 }
+                bool boolResult = false;
                 if (!string.IsNullOrEmpty(securePagerResult))
                 {
                     // The response body is read as a DataContract-serialized bool.
                     using (MemoryStream memoStream = new MemoryStream(new UTF8Encoding().GetBytes(securePagerResult)))
                     {
                         DataContractSerializer boolSerializer = new DataContractSerializer(typeof(bool));
-                        bool boolResult = (bool)boolSerializer.ReadObject(memoStream);
+                        boolResult = (bool)boolSerializer.ReadObject(memoStream);
                     }
                 }
+                if (!boolResult)
+                {
+                    Popup.StartPopup("Account removal failed");
+                    IsBusy = false;
+                    return;
+                }
             }
-            catch (Exception) { }
-            // Sign-out runs whether or not removal succeeded, and it is not awaited, so the next
-            // lines run before sign-out finishes.
+            catch (Exception)
+            {
+                Popup.StartPopup("Account removal failed");
+                IsBusy = false;
+                return;
+            }
+            // Sign-out runs only after the service confirmed the removal, and it is not awaited, so
+            // the next lines run before sign-out finishes.
             OnLogoutClicked();
             LoggedIn = false;
             IsBusy = false;
