@@ -35,7 +35,16 @@ namespace PelsaTix.ViewModels
         {
 
             // Watch for connectivity change
-            Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
+            var weakSelf = new WeakReference<ViewModelBase>(this);
+            EventHandler<ConnectivityChangedEventArgs> handler = null;
+            handler = (s, e) =>
+            {
+                if (weakSelf.TryGetTarget(out var vm))
+                    vm.Connectivity_ConnectivityChanged(s, e);
+                else
+                    Connectivity.ConnectivityChanged -= handler;
+            };
+            Connectivity.ConnectivityChanged += handler;
 
             // Check for connection
             IsNotConnected = Connectivity.NetworkAccess != NetworkAccess.Internet;
@@ -474,7 +483,14 @@ namespace PelsaTix.ViewModels
             // offline.
             if (!IsNotConnected)
             {
-                CheckLoginStatus();
+                if (Barrel.Current.IsExpired("LogStatus"))
+                {
+                    LoggedIn = await Task.Run(() => ValidateSession());
+                }
+                else
+                {
+                    CheckLoginStatus();
+                }
             }
         }
 
