@@ -8,13 +8,6 @@ namespace PelsaTix.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AddSavedSearchPage : ContentPage
     {
-        public AddSavedSearchPage()
-        {
-            InitializeComponent();
-
-            BindingContext = "empty";
-        }
-
         public AddSavedSearchPage(AddSavedSearchViewModel vm)
         {
             System.Diagnostics.Debug.WriteLine("========= INIT AddSavedSearchPage =======");
