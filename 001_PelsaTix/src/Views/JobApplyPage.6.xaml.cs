@@ -107,11 +107,11 @@ namespace PelsaTix.Views
                 await Task.Delay(100);
 
                     // The action sheet runs asynchronously, so this method has already returned
-                    // true; calling base here does not leave the page by its own result, and only
-                    // the counter left above 0 lets the next back press go straight to base.
+                    // true; the page is popped directly here, and the counter left above 0 lets
+                    // the next back press go straight to base.
                     if (response == options[0])
                     {   //Back again
-                        base.OnBackButtonPressed();
+                        await Navigation.PopAsync();
                         return;
                     }
 
