@@ -56,7 +56,15 @@ namespace PelsaTix.Tests
                 Page<HomePage>();
             }
             MainActivity.OnNewIntent(new Uri("https://lanvotoandroidapp/job?" + id));
-            return Page<JobDetailPage>();
+            return LoadedJob();
+        }
+
+        // The job page once its advert has loaded off the main thread.
+        JobDetailPage LoadedJob()
+        {
+            var detail = Page<JobDetailPage>();
+            Assert.True(WaitFor(() => !((JobDetailViewModel)detail.BindingContext).IsBusy));
+            return detail;
         }
 
         JobApplyViewModel OpenForm(JobDetailPage detail)
@@ -166,7 +174,7 @@ namespace PelsaTix.Tests
             Assert.Equal(new[] { "100103", "100102", "100101" }, vm.SavedJobs.Select(j => j.Id));
 
             Run(() => vm.SearchSelectCommand.ExecuteAsync(vm.SavedJobs[1]));
-            Assert.Equal("Junior Web Developer", Page<JobDetailPage>().FindByName<Label>("title").Text);
+            Assert.Equal("Junior Web Developer", LoadedJob().FindByName<Label>("title").Text);
             Run(() => Shell.Navigation.PopAsync());
             Assert.True(WaitFor(() => !vm.IsBusy));
 

@@ -4,6 +4,7 @@ using System.Net;
 using System.Runtime.Serialization;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading.Tasks;
 using AiForms.Layouts;
 using com.LanvoTo.JobService;
 using PelsaTix.Models;
@@ -124,7 +125,7 @@ namespace PelsaTix.Views
                         }
 
                         //send web request
-                        result = SendRequest(requestObj);
+                        result = await Task.Run(() => SendRequest(requestObj));
                     }
 
                     Job jobDetail = null;
