@@ -14,7 +14,7 @@ namespace PelsaTix.Views
 
         /// <summary>
         /// Builds the view model and starts listening for connectivity changes; the handler is
-        /// attached for the life of the page, so each new page adds one more subscriber.
+        /// detached while the page is hidden and attached again when it shows.
         /// </summary>
         public JobDetailPage(string jobId, bool isSavedJobs)
         {
@@ -22,6 +22,11 @@ namespace PelsaTix.Views
             // Runs before BindingContext is set, so it sees only the label's initial text, not any
             // bound distance.
             Distance.IsVisible = !string.IsNullOrEmpty(Distance.Text);
+            Distance.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == Label.TextProperty.PropertyName)
+                    Distance.IsVisible = !string.IsNullOrEmpty(Distance.Text);
+            };
             viewModel = new JobDetailViewModel(jobId, isSavedJobs);
             BindingContext = viewModel;
             SetResourcingText();
@@ -41,6 +46,8 @@ namespace PelsaTix.Views
         {
             // The applied banner is recomputed on every appearance, so returning from the apply
             // page shows the new state without reloading.
+            Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
+            Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
             JobAppliedFrame.IsVisible = App.HasAppliedToJob(viewModel.JobModel.Id.ToString());
             Selected.SetSelectedItem();
             viewModel.CheckLoginStatus();
@@ -73,6 +80,12 @@ namespace PelsaTix.Views
 
         private void CheckApply()
         {
+        }
+
+        protected override void OnDisappearing()
+        {
+            Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
+            base.OnDisappearing();
         }
 
         /// <summary>
