@@ -34,7 +34,6 @@ namespace PelsaTix.Views
 
         private async void Search_Barcode(object sender, EventArgs e)
         {
-            this.MultiListPage.Navigation.PushModalAsync(new ScanBarcodePage());
             await PopupNavigation.PushAsync(new ScanBarcodePage());
         }
 
