@@ -162,7 +162,8 @@ namespace PelsaTix.Views
                     if (realList.Contains(singleList.RankId))
                     {
                         singleList.IsSelected = true;
-                        tempList.Add(singleList);
+                        if (!tempList.Contains(singleList))
+                            tempList.Add(singleList);
                         realList.Remove(singleList.RankId);
                     }
                 }
@@ -190,10 +191,12 @@ namespace PelsaTix.Views
                 searchProfile.GetType().GetProperty(_listType).SetValue(searchProfile, SearchAttribArray);
                 _viewModel.Services.Preferences.SetActiveProfile(searchProfile);
             } else {
-                // An empty answer string is never written, so clearing all answers leaves the
-                // previous stored value in place.
+                // An empty answer string removes the stored value, so clearing all answers
+                // clears the stored answers too.
                 if (!String.IsNullOrEmpty(SearchAttribArray)) {
                     Preferences.Set("AnswersList_" + _id, SearchAttribArray, "");
+                } else {
+                    Preferences.Remove("AnswersList_" + _id, "");
                 }
             }
 
@@ -338,15 +341,29 @@ namespace PelsaTix.Views
         #region Search
         private List<SearchListModel> _filteredList { get; set; }
         private List<SearchListModel> _seedList { get; set; }
+        private Dictionary<SearchListModel, List<SearchListModel>> _seedChildren;
         private string _lastSearch { get; set; }
 
         private void FilterList()
         {
-            // Each filter pass starts again from the list saved before the previous filter, so
+            // Each filter pass starts again from the list saved before the first filter, so
             // narrowing the search text never works on an already filtered set.
             if (_seedList != null && _seedList.Count > 0)
             {
                 _listModel = new List<SearchListModel>(_seedList);
+                foreach (var seed in _seedChildren)
+                {
+                    seed.Key.Children = new List<SearchListModel>(seed.Value);
+                }
+            }
+            else
+            {
+                _seedList = new List<SearchListModel>(_listModel);
+                _seedChildren = new Dictionary<SearchListModel, List<SearchListModel>>();
+                foreach (var item in _listModel)
+                {
+                    _seedChildren[item] = new List<SearchListModel>(item.Children);
+                }
             }
 
             _filteredList = new List<SearchListModel>();
@@ -400,10 +417,8 @@ namespace PelsaTix.Views
             // An empty or null search matches everything, and the comparison ignores case.
             bool StringContains(string title) => string.IsNullOrEmpty(_lastSearch) || title.ToLower().Contains(_lastSearch.ToLower());
 
-            // Stores the current list as the seed for the next pass before showing the filtered
-            // result.
+            // Shows the filtered result.
             ListView.BeginRefresh();
-            _seedList = searchLists;
             searchLists = _filteredList;
             ListView.EndRefresh();
 
