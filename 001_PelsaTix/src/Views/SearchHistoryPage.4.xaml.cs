@@ -239,10 +239,9 @@ namespace PelsaTix.Views
                         resultContainer = mostRecentJobContainer.jobResultContainer;
                     }
 
-                    // The branch is chosen from the global App.SearchItems, not from
-                    // resultContainer. So the slot written depends on whichever search was last
-                    // applied to App.
-                    if (App.SearchItems.Keywords != null)
+                    // The branch is chosen from resultContainer.SearchItems, so the slot written
+                    // depends on the search being run again.
+                    if (resultContainer.SearchItems.Keywords != null)
                     {
                         // Slot 1 holds keyword searches, slot 2 job-title searches, and slot 3
                         // location searches. Appearing reads them back in that same order.
@@ -265,7 +264,7 @@ namespace PelsaTix.Views
                                 break;
                         }
                     }
-                    else if (App.SearchItems.JobTitle != null)
+                    else if (resultContainer.SearchItems.JobTitle != null)
                     {
                         JobSearchPage.searchHistoryPageParamsToDisplayJobResultsOnPressedBackButton.page2JobResultContainer = (resultContainer, true);
 
@@ -286,7 +285,7 @@ namespace PelsaTix.Views
                                 break;
                         }
                     }
-                    else if (App.SearchItems.Location != null)
+                    else if (resultContainer.SearchItems.Location != null)
                     {
                         JobSearchPage.searchHistoryPageParamsToDisplayJobResultsOnPressedBackButton.page3JobResultContainer = (resultContainer, true);
 
