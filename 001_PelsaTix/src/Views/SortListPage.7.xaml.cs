@@ -167,8 +167,9 @@ namespace PelsaTix.Views
                 // case-insensitive substring of the name.
                 if (e.NewTextValue != null && e.NewTextValue.Trim().Length > 0)
                 {
-                    EmptyResultsImage.IsVisible = true;
-                    ItemList.ItemsSource = selectData.Where(i => i.Name.ToLower().Contains(e.NewTextValue.ToLower())).ToList();
+                    var filtered = selectData.Where(i => i.Name.ToLower().Contains(e.NewTextValue.ToLower())).ToList();
+                    EmptyResultsImage.IsVisible = filtered.Count == 0;
+                    ItemList.ItemsSource = filtered;
                 }
                 else
                 {
