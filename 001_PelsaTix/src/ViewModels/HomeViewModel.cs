@@ -397,8 +397,7 @@ namespace PelsaTix.ViewModels
             catch(Exception)
             {
                 // Any failure reading or deserializing the cached history only hides the history
-                // section. This method runs inside Task.Run, so an exception escaping it would not
-                // reach the UI anyway.
+                // section.
                 HasHistory = false;
             }
             finally
@@ -428,7 +427,7 @@ namespace PelsaTix.ViewModels
                 SetSearch();
 
                 // sets history if recent
-                Task.Run(async () => {
+                Device.BeginInvokeOnMainThread(async () => {
                     await GetRecentSearches();
                 });
             }
@@ -442,7 +441,7 @@ namespace PelsaTix.ViewModels
                 SetSearch();
 
                 // sets history if recent
-                Task.Run(async () => {
+                Device.BeginInvokeOnMainThread(async () => {
                     await GetRecentSearches();
                 });
             } else
@@ -453,7 +452,7 @@ namespace PelsaTix.ViewModels
                 // sets country text
                 setCountryTxt();
 
-                Task.Run(async () => {
+                Device.BeginInvokeOnMainThread(async () => {
                     await GetRecentSearches();
                 });
             }
