@@ -7,7 +7,7 @@ namespace PelsaTix.Views
 {
 	public partial class SearchPage : ContentPage
 	{
-		private sealed partial class cs
+		private sealed partial class SearchOptionTemplate
 		{
 			internal object[] parentValues;
 

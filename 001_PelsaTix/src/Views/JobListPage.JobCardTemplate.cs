@@ -12,7 +12,7 @@ namespace PelsaTix.Views
         /// The job card: tap opens the job, the star saves or unsaves it through the page's
         /// JobListViewModel.
         /// </summary>
-        private sealed class bf
+        private sealed class JobCardTemplate
         {
             internal object[] parentValues;
             internal JobListPage root;

@@ -115,7 +115,7 @@ namespace PelsaTix.Views {
             emptyView.Children.Add(emptyStack);
             itemsListView.EmptyView = emptyView;
 
-            var itemTemplateLoader = new JobListPage.bf();
+            var itemTemplateLoader = new JobListPage.JobCardTemplate();
             var itemTemplate = new DataTemplate(itemTemplateLoader.LoadDataTemplate);
             itemTemplateLoader.parentValues = new object[] {
                 itemTemplate, itemsListView, resultsGrid, listStack, contentStack, rootGrid, this

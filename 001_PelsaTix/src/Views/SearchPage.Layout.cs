@@ -87,7 +87,7 @@ namespace PelsaTix.Views
             countryButton.SetBinding(Button.CommandProperty, new Binding("ChangeCountryCommand"));
             countryButton.SetBinding(Button.TextProperty, new Binding("CountryTxt"));
             searchOptions.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("SearchOptions"));
-            BindableLayout.SetItemTemplate(searchOptions, new DataTemplate(new cs { parentValues = new object[] { this } }.LoadDataTemplate));
+            BindableLayout.SetItemTemplate(searchOptions, new DataTemplate(new SearchOptionTemplate { parentValues = new object[] { this } }.LoadDataTemplate));
             btnSearch.SetBinding(Button.CommandProperty, new Binding("SearchCommand"));
             #endregion
 
