@@ -201,19 +201,19 @@ namespace PelsaTix
 
                 // The random salt is as many bytes as the session id has characters. With an empty
                 // session id the salt is empty and the hash covers only the empty string.
-                byte[] passwordBytes = new byte[sessionID.Length];
-                new RNGCryptoServiceProvider().GetBytes(passwordBytes);
+                byte[] saltBytes = new byte[sessionID.Length];
+                new RNGCryptoServiceProvider().GetBytes(saltBytes);
 
                 //need this as salt 2
-                string smk = Convert.ToBase64String(passwordBytes).ToUpper();
+                string salt = Convert.ToBase64String(saltBytes).ToUpper();
 
                 using (var hashValue = new SHA256Managed())
                 {
-                    string combine = sessionID + smk;
+                    string combine = sessionID + salt;
 
                     // The header value is base64(SHA-256(sessionID + salt)) followed by the salt
                     // itself, so the server can split off the salt and recompute the hash.
-                    authHash = Convert.ToBase64String(hashValue.ComputeHash(Encoding.Default.GetBytes(combine))) + smk;
+                    authHash = Convert.ToBase64String(hashValue.ComputeHash(Encoding.Default.GetBytes(combine))) + salt;
                 }
 
                 authTokens = $"{authHash}:{authToken}";

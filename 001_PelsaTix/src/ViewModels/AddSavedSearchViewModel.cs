@@ -386,14 +386,14 @@ namespace PelsaTix.ViewModels
 
 
             SearchListModel = new List<Models.SearchListModel>();
-            var ll = JobTypeItemList.ToList<Models.SelectableItem>();
+            var jobTypes = JobTypeItemList.ToList<Models.SelectableItem>();
             // The job-type list gets a leading "All" row with id "0". It starts selected only when
             // no real job type is selected. This is a snapshot; PopupOptions builds it again.
-            ll.Insert(0, new Models.SelectableItem("0", "All", JobTypeItemList.Where(x => x.Selected).Count() > 0 ? false : true));
+            jobTypes.Insert(0, new Models.SelectableItem("0", "All", JobTypeItemList.Where(x => x.Selected).Count() > 0 ? false : true));
             // Each list is a new List, but the items are shared with ProxList, IndustryList and
             // the others. Changing Selected through one changes it in the other.
             SearchListModel.Add(new Models.SearchListModel(new List<Models.SelectableItem>(ProxList), "Proximity", MultiItemSelectListViewModel.EnumInputType.SingleRequired, false, MultiItemSelectListViewModel.EnumListType.Prox));
-            SearchListModel.Add(new Models.SearchListModel(new List<Models.SelectableItem>(ll), "Job Type", MultiItemSelectListViewModel.EnumInputType.Single, false, MultiItemSelectListViewModel.EnumListType.JobType));
+            SearchListModel.Add(new Models.SearchListModel(new List<Models.SelectableItem>(jobTypes), "Job Type", MultiItemSelectListViewModel.EnumInputType.Single, false, MultiItemSelectListViewModel.EnumListType.JobType));
             SearchListModel.Add(new Models.SearchListModel(new List<Models.SelectableItem>(IndustryList), "Industries", MultiItemSelectListViewModel.EnumInputType.Multi, false, MultiItemSelectListViewModel.EnumListType.Ind));
             SearchListModel.Add(new Models.SearchListModel(new List<Models.SelectableItem>(PostedList), "Posted", MultiItemSelectListViewModel.EnumInputType.SingleRequired, false, MultiItemSelectListViewModel.EnumListType.Posted));
             SearchListModel.Add(new Models.SearchListModel(new List<Models.SelectableItem>(SortList), "Sort By", MultiItemSelectListViewModel.EnumInputType.SingleRequired, false, MultiItemSelectListViewModel.EnumListType.Sort));
@@ -613,12 +613,12 @@ namespace PelsaTix.ViewModels
         {
             List<Models.SearchListModel> toPlop = new List<Models.SearchListModel>();
 
-            var ll = JobTypeItemList.ToList<Models.SelectableItem>();
-            ll.Insert(0, new Models.SelectableItem("0", "All", JobTypeItemList.Where(x => x.Selected).Count() > 0 ? false : true));
+            var jobTypes = JobTypeItemList.ToList<Models.SelectableItem>();
+            jobTypes.Insert(0, new Models.SelectableItem("0", "All", JobTypeItemList.Where(x => x.Selected).Count() > 0 ? false : true));
 
 
             toPlop.Add(new Models.SearchListModel(new List<Models.SelectableItem>(ProxList), "Proximity", MultiItemSelectListViewModel.EnumInputType.SingleRequired, toSelect == "Prox" ? true : false, MultiItemSelectListViewModel.EnumListType.Prox));
-            toPlop.Add(new Models.SearchListModel(new List<Models.SelectableItem>(ll), "Job Type", MultiItemSelectListViewModel.EnumInputType.Single, toSelect == "JobType" ? true : false, MultiItemSelectListViewModel.EnumListType.JobType));
+            toPlop.Add(new Models.SearchListModel(new List<Models.SelectableItem>(jobTypes), "Job Type", MultiItemSelectListViewModel.EnumInputType.Single, toSelect == "JobType" ? true : false, MultiItemSelectListViewModel.EnumListType.JobType));
             toPlop.Add(new Models.SearchListModel(new List<Models.SelectableItem>(IndustryList), "Industries", MultiItemSelectListViewModel.EnumInputType.Multi, toSelect == "Ind" ? true : false, MultiItemSelectListViewModel.EnumListType.Ind));
             toPlop.Add(new Models.SearchListModel(new List<Models.SelectableItem>(PostedList), "Posted", MultiItemSelectListViewModel.EnumInputType.SingleRequired, toSelect == "Posted" ? true : false, MultiItemSelectListViewModel.EnumListType.Posted));
             toPlop.Add(new Models.SearchListModel(new List<Models.SelectableItem>(SortList), "Sort By", MultiItemSelectListViewModel.EnumInputType.SingleRequired, toSelect == "Sort" ? true : false, MultiItemSelectListViewModel.EnumListType.Sort));
@@ -1212,8 +1212,8 @@ namespace PelsaTix.ViewModels
                 string resString = null;
 
                 string sessionID = Preferences.Get("sessionID", string.Empty);
-                string jsclient = Preferences.Get("clientID", string.Empty);
-                string jsauth = Preferences.Get("authToken", string.Empty);
+                string clientID = Preferences.Get("clientID", string.Empty);
+                string authToken = Preferences.Get("authToken", string.Empty);
 
                 //apply SHA256 to sessionid 
                 //get results as binary and encode to base64
@@ -1223,23 +1223,23 @@ namespace PelsaTix.ViewModels
                 // salt. The hash gives 32 bytes, which are 44 Base64 characters. So authHeader is
                 // 76 characters: the hash first, then the salt in plain text, so the receiver can
                 // recompute it.
-                byte[] randomStr = new byte[sessionID.Length];
-                (new RNGCryptoServiceProvider()).GetBytes(randomStr);
+                byte[] saltBytes = new byte[sessionID.Length];
+                (new RNGCryptoServiceProvider()).GetBytes(saltBytes);
                 // The salt is upper-cased before it is hashed and before it is appended, so both
                 // copies match. Upper-casing only one of them would break that match.
-                var x = Convert.ToBase64String(randomStr).ToUpper();
+                var salt = Convert.ToBase64String(saltBytes).ToUpper();
                 using (SHA256Managed sha256 = new SHA256Managed())
                 {
-                    string stringToHash = sessionID + x;
-                    authHeader = Convert.ToBase64String(sha256.ComputeHash(System.Text.Encoding.Default.GetBytes(stringToHash))) + x;
+                    string stringToHash = sessionID + salt;
+                    authHeader = Convert.ToBase64String(sha256.ComputeHash(System.Text.Encoding.Default.GetBytes(stringToHash))) + salt;
                 }
                 // The header value is "<hash+salt>:<authToken>". The stored token goes after the
                 // only colon that Base64 can never contain.
-                string jsauth2 = string.Format("{0}:{1}", authHeader, jsauth);
+                string authValue = string.Format("{0}:{1}", authHeader, authToken);
 
                 string uriString = "https://www.lanvoto.com/services/SavedSearchService.svc/Add";
 
-                string ddata = null;
+                string requestBody = null;
                 using (MemoryStream memStream = new MemoryStream())
                 {
                     // The body is the XML form of SavedSearchItem, which matches the text/xml
@@ -1249,14 +1249,14 @@ namespace PelsaTix.ViewModels
                     memStream.Seek(0, SeekOrigin.Begin);
                     using (StreamReader streamReader = new StreamReader(memStream))
                     {
-                        ddata = streamReader.ReadToEnd();
+                        requestBody = streamReader.ReadToEnd();
                     }
                 }
 
                 try
                 {
                     //retry three times
-                    for (int x2 = 0; resString == null && x2 < 3; ++x2)
+                    for (int attempt = 0; resString == null && attempt < 3; ++attempt)
                     {
                         // A new HttpWebRequest is built and the body is written again on every
                         // pass, because a request object is sent only once.
@@ -1264,8 +1264,8 @@ namespace PelsaTix.ViewModels
 
                         req.Method = "POST";
                         req.ContentType = "text/xml";
-                        req.Headers.Add("x-jsclient", jsclient);
-                        req.Headers.Add("x-jsauth", jsauth2);
+                        req.Headers.Add("x-jsclient", clientID);
+                        req.Headers.Add("x-jsauth", authValue);
 
 
                         // Timeout is in milliseconds, so each attempt gets 30 s.
@@ -1273,7 +1273,7 @@ namespace PelsaTix.ViewModels
 
                         using (StreamWriter writer = new StreamWriter(req.GetRequestStream()))
                         {
-                            writer.Write(ddata);
+                            writer.Write(requestBody);
                         }
 
                         resString = SendRequest(req);
@@ -1315,21 +1315,21 @@ namespace PelsaTix.ViewModels
 
             // Configuration.
             string sessionID = Preferences.Get("sessionID", string.Empty);
-            string jsclient = Preferences.Get("clientID", string.Empty);
-            string jsauth = Preferences.Get("authToken", string.Empty);
+            string clientID = Preferences.Get("clientID", string.Empty);
+            string authToken = Preferences.Get("authToken", string.Empty);
 
             //apply SHA256 to sessionid 
             //get results as binary and encode to base64
             string authHeader = null;
-            byte[] randomStr = new byte[sessionID.Length];
-            (new RNGCryptoServiceProvider()).GetBytes(randomStr);
-            var x = Convert.ToBase64String(randomStr).ToUpper();
+            byte[] saltBytes = new byte[sessionID.Length];
+            (new RNGCryptoServiceProvider()).GetBytes(saltBytes);
+            var salt = Convert.ToBase64String(saltBytes).ToUpper();
             using (SHA256Managed sha256 = new SHA256Managed())
             {
-                string stringToHash = sessionID + x;
-                authHeader = Convert.ToBase64String(sha256.ComputeHash(System.Text.Encoding.Default.GetBytes(stringToHash))) + x;
+                string stringToHash = sessionID + salt;
+                authHeader = Convert.ToBase64String(sha256.ComputeHash(System.Text.Encoding.Default.GetBytes(stringToHash))) + salt;
             }
-            string jsauth2 = string.Format("{0}:{1}", authHeader, jsauth);
+            string authValue = string.Format("{0}:{1}", authHeader, authToken);
 
 
             string resString = null;
@@ -1344,14 +1344,14 @@ namespace PelsaTix.ViewModels
             try
             {
                 //retry three times
-                for (int x2 = 0; resString == null && x2 < 3; ++x2)
+                for (int attempt = 0; resString == null && attempt < 3; ++attempt)
                 {
                     HttpWebRequest req = (HttpWebRequest)WebRequest.Create(uriString);
 
                     req.Method = "GET";
                     req.ContentType = "text/xml";
-                    req.Headers.Add("x-jsclient", jsclient);
-                    req.Headers.Add("x-jsauth", jsauth2);
+                    req.Headers.Add("x-jsclient", clientID);
+                    req.Headers.Add("x-jsauth", authValue);
 
                     req.Timeout = 30000;
 

@@ -710,11 +710,11 @@ namespace PelsaTix.ViewModels
                 jsAuth = $"{hashedToken}:{authToken}";
             }
 
-            int x = 0;
+            int attempt = 0;
 
             // Tries up to 3 times while SendRequest returns null. A new request object is needed
             // for each attempt because a request can be sent only once.
-            while (result == null && x < 3)
+            while (result == null && attempt < 3)
             {
 
                 HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create("https://www.recruit-portal.example/services/JobSearchService.svc/Search?src=TestApp");
@@ -736,7 +736,7 @@ namespace PelsaTix.ViewModels
 
                 result = SendRequest(request);
 
-                x++;
+                attempt++;
             }
 
             // An empty or null result after the retries shows a failure popup and returns a

@@ -119,12 +119,12 @@ namespace PelsaTix.ViewModels
                 
                 for (int i = 0; (responseData == null && i < 3); i++)
                 {
-                    HttpWebRequest RTRrequest = (HttpWebRequest)WebRequest.Create(URL);
-                    RTRrequest.Headers.Add("x-jsclient", clientID);
-                    RTRrequest.Headers.Add("x-jsauth", authHeader);
-                    RTRrequest.Timeout = 30000;
+                    HttpWebRequest request = (HttpWebRequest)WebRequest.Create(URL);
+                    request.Headers.Add("x-jsclient", clientID);
+                    request.Headers.Add("x-jsauth", authHeader);
+                    request.Timeout = 30000;
                     
-                    responseData = SendRequest(RTRrequest);
+                    responseData = SendRequest(request);
                 }
                 
                 if (!String.IsNullOrEmpty(responseData))
@@ -149,7 +149,7 @@ namespace PelsaTix.ViewModels
                     }
                 }
             }
-            catch (Exception walla)
+            catch (Exception ex)
             {
                 Console.WriteLine("");
             }

@@ -77,14 +77,14 @@ namespace PelsaTix.ViewModels
             // Handle authorization token
             string authSecurityToken = null;
             string sessionID = Preferences.Get("sessionID", string.Empty);
-            string sUsrAgent = Preferences.Get("clientID", string.Empty);
-            string sAccessKey = Preferences.Get("authToken", string.Empty);
+            string clientID = Preferences.Get("clientID", string.Empty);
+            string authToken = Preferences.Get("authToken", string.Empty);
             // The nonce has as many random bytes as the session ID has characters, so an empty
             // session ID gives an empty nonce.
-            byte[] k1Bytes = new byte[sessionID.Length];
+            byte[] nonceBytes = new byte[sessionID.Length];
             RNGCryptoServiceProvider rng = new RNGCryptoServiceProvider();
-            rng.GetBytes(k1Bytes);
-            string nonce = Convert.ToBase64String(k1Bytes).ToUpper();
+            rng.GetBytes(nonceBytes);
+            string nonce = Convert.ToBase64String(nonceBytes).ToUpper();
             using (SHA256Managed sha256 = new SHA256Managed())
             {
                 string saltUsrAgent = sessionID + nonce;
@@ -93,27 +93,27 @@ namespace PelsaTix.ViewModels
                 authSecurityToken = Convert.ToBase64String(sha256.ComputeHash(Encoding.Default.GetBytes(saltUsrAgent))) + nonce;
             }
             // Sent as "token:accessKey" in the x-jsauth header.
-            string sAuth = string.Format("{0}:{1}", authSecurityToken, sAccessKey);
+            string sAuth = string.Format("{0}:{1}", authSecurityToken, authToken);
 
             // Delete account
-            string securePagerResult = null;
-            string sPagerRequest = string.Format("https://www.recruitment.example/services/CandidateService.svc/RemoveAccount", new object[0]);
+            string removeResult = null;
+            string removeUrl = string.Format("https://www.recruitment.example/services/CandidateService.svc/RemoveAccount", new object[0]);
             try
             {
                 // At most three attempts; the loop stops at the first non-null response.
-                for (int i = 0; securePagerResult == null && i < 3; i++)
+                for (int i = 0; removeResult == null && i < 3; i++)
                 {
-                    HttpWebRequest request = (HttpWebRequest)WebRequest.Create(sPagerRequest);
-                    request.Headers.Add("x-jsclient", sUsrAgent);
+                    HttpWebRequest request = (HttpWebRequest)WebRequest.Create(removeUrl);
+                    request.Headers.Add("x-jsclient", clientID);
                     request.Headers.Add("x-jsauth", sAuth);
                     request.Timeout = 30000;
-                    securePagerResult = SendRequest(request);
+                    removeResult = SendRequest(request);
                 }
                 bool boolResult = false;
-                if (!string.IsNullOrEmpty(securePagerResult))
+                if (!string.IsNullOrEmpty(removeResult))
                 {
                     // The response body is read as a DataContract-serialized bool.
-                    using (MemoryStream memoStream = new MemoryStream(new UTF8Encoding().GetBytes(securePagerResult)))
+                    using (MemoryStream memoStream = new MemoryStream(new UTF8Encoding().GetBytes(removeResult)))
                     {
                         DataContractSerializer boolSerializer = new DataContractSerializer(typeof(bool));
                         boolResult = (bool)boolSerializer.ReadObject(memoStream);
@@ -142,17 +142,17 @@ namespace PelsaTix.ViewModels
         async Task OnLogoutClicked()
         {
             string clientUserID = Preferences.Get("clientUserID", string.Empty);
-            string sAcountD = Preferences.Get("clientID", string.Empty);
+            string clientID = Preferences.Get("clientID", string.Empty);
             string result = null;
             string response = null;
             // Both identifiers are URL-encoded so stored values cannot break the query string.
-            string sResult = string.Format("https://www.recruitment.example/services/AuthService.svc/Logoff?a={0}&b={1}", WebUtility.UrlEncode(sAcountD), WebUtility.UrlEncode(clientUserID));
+            string logoffUrl = string.Format("https://www.recruitment.example/services/AuthService.svc/Logoff?a={0}&b={1}", WebUtility.UrlEncode(clientID), WebUtility.UrlEncode(clientUserID));
             try
             {
                 // Up to three attempts, stopping once any non-null body comes back.
                 for (int i = 0; result == null && i < 3; i++)
                 {
-                    HttpWebRequest request = (HttpWebRequest)WebRequest.Create(sResult);
+                    HttpWebRequest request = (HttpWebRequest)WebRequest.Create(logoffUrl);
                     request.Timeout = 30000;
                     result = SendRequest(request);
                     if (!string.IsNullOrEmpty(result))

@@ -60,14 +60,14 @@ namespace PelsaTix.ViewModels
             // Open Notif If not Open
             MessagingCenter.Subscribe<object, string[]>(this, "NotifOpen", (obj, notif) =>
             {
-                bool stat = false;
+                bool fauxOpen = false;
                 // Exists and Get ignore expiry, so flags stored with a zero lifetime stay
                 // readable.
                 if (Barrel.Current.Exists("fauxOpen"))
                 {
-                    stat = Barrel.Current.Get<bool>("fauxOpen");
+                    fauxOpen = Barrel.Current.Get<bool>("fauxOpen");
                 }
-                if (!stat)
+                if (!fauxOpen)
                 {
                     // FauxPopup sets the flag before its first await, so other view models
                     // receiving the same message see it and skip.
@@ -78,12 +78,12 @@ namespace PelsaTix.ViewModels
             // Open Bad SSID Notif/ID
             MessagingCenter.Subscribe<object, string>(this, "BadssID", (obj, notif) =>
             {
-                bool stat = false;
+                bool ssIDOpen = false;
                 if (Barrel.Current.Exists("ssIDOpen"))
                 {
-                    stat = Barrel.Current.Get<bool>("ssIDOpen");
+                    ssIDOpen = Barrel.Current.Get<bool>("ssIDOpen");
                 }
-                if (!stat)
+                if (!ssIDOpen)
                 {
                     sendPopBadSSID();
                 }
@@ -168,15 +168,15 @@ namespace PelsaTix.ViewModels
             Barrel.Current.Add<bool>("fauxOpen", true, TimeSpan.Zero);
             // A notification with an id is shown only when the cached status says logged in. One
             // without an id is always shown.
-            var llstat = false;
+            var cachedLoggedIn = false;
 
             if (Barrel.Current.Exists("LogStatus"))
             {
-                llstat = Boolean.Parse(Barrel.Current.Get<string>("LogStatus"));
+                cachedLoggedIn = Boolean.Parse(Barrel.Current.Get<string>("LogStatus"));
             }
             
             // If Exists
-            if (llstat || string.IsNullOrEmpty(id))
+            if (cachedLoggedIn || string.IsNullOrEmpty(id))
             {
                 // Initialize View
                 var popup = new FauxNotificationPage(title, body, id);
