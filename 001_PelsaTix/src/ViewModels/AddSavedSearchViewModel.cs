@@ -611,19 +611,19 @@ namespace PelsaTix.ViewModels
         /// </summary>
         private async Task<List<Models.SearchListModel>> PopupOptions(string toSelect)
         {
-            List<Models.SearchListModel> toPlop = new List<Models.SearchListModel>();
+            List<Models.SearchListModel> popupLists = new List<Models.SearchListModel>();
 
             var jobTypes = JobTypeItemList.ToList<Models.SelectableItem>();
             jobTypes.Insert(0, new Models.SelectableItem("0", "All", JobTypeItemList.Where(x => x.Selected).Count() > 0 ? false : true));
 
 
-            toPlop.Add(new Models.SearchListModel(new List<Models.SelectableItem>(ProxList), "Proximity", MultiItemSelectListViewModel.EnumInputType.SingleRequired, toSelect == "Prox" ? true : false, MultiItemSelectListViewModel.EnumListType.Prox));
-            toPlop.Add(new Models.SearchListModel(new List<Models.SelectableItem>(jobTypes), "Job Type", MultiItemSelectListViewModel.EnumInputType.Single, toSelect == "JobType" ? true : false, MultiItemSelectListViewModel.EnumListType.JobType));
-            toPlop.Add(new Models.SearchListModel(new List<Models.SelectableItem>(IndustryList), "Industries", MultiItemSelectListViewModel.EnumInputType.Multi, toSelect == "Ind" ? true : false, MultiItemSelectListViewModel.EnumListType.Ind));
-            toPlop.Add(new Models.SearchListModel(new List<Models.SelectableItem>(PostedList), "Posted", MultiItemSelectListViewModel.EnumInputType.SingleRequired, toSelect == "Posted" ? true : false, MultiItemSelectListViewModel.EnumListType.Posted));
-            toPlop.Add(new Models.SearchListModel(new List<Models.SelectableItem>(SortList), "Sort By", MultiItemSelectListViewModel.EnumInputType.SingleRequired, toSelect == "Sort" ? true : false, MultiItemSelectListViewModel.EnumListType.Sort));
+            popupLists.Add(new Models.SearchListModel(new List<Models.SelectableItem>(ProxList), "Proximity", MultiItemSelectListViewModel.EnumInputType.SingleRequired, toSelect == "Prox" ? true : false, MultiItemSelectListViewModel.EnumListType.Prox));
+            popupLists.Add(new Models.SearchListModel(new List<Models.SelectableItem>(jobTypes), "Job Type", MultiItemSelectListViewModel.EnumInputType.Single, toSelect == "JobType" ? true : false, MultiItemSelectListViewModel.EnumListType.JobType));
+            popupLists.Add(new Models.SearchListModel(new List<Models.SelectableItem>(IndustryList), "Industries", MultiItemSelectListViewModel.EnumInputType.Multi, toSelect == "Ind" ? true : false, MultiItemSelectListViewModel.EnumListType.Ind));
+            popupLists.Add(new Models.SearchListModel(new List<Models.SelectableItem>(PostedList), "Posted", MultiItemSelectListViewModel.EnumInputType.SingleRequired, toSelect == "Posted" ? true : false, MultiItemSelectListViewModel.EnumListType.Posted));
+            popupLists.Add(new Models.SearchListModel(new List<Models.SelectableItem>(SortList), "Sort By", MultiItemSelectListViewModel.EnumInputType.SingleRequired, toSelect == "Sort" ? true : false, MultiItemSelectListViewModel.EnumListType.Sort));
 
-            var popup = new Views.MultiItemSelectListPage(toPlop);
+            var popup = new Views.MultiItemSelectListPage(popupLists);
             popup.Animation = new Rg.Plugins.Popup.Animations.ScaleAnimation()
             {
                 PositionIn = Rg.Plugins.Popup.Enums.MoveAnimationOptions.Bottom,
