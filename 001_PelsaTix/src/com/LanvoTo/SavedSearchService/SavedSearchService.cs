@@ -8,28 +8,15 @@ namespace com.lanvoto.SavedSearchService
     {
     }
 
+    // The search query and its paging: the JobSearchService contracts, under this service's name.
     [DataContract(Name = "JobSearchQuery", Namespace = "http://xml.lanvoto.com/services")]
-    public class JobSearchQuery
+    public class JobSearchQuery : com.lanvoto.jobSearchService.JobSearchQuery
     {
-        [DataMember] public string Countries { get; set; }
-        [DataMember] public string Days { get; set; }
-        [DataMember] public string JobType { get; set; }
-        [DataMember] public string KeywordQuery { get; set; }
-        [DataMember] public string LocationQuery { get; set; }
-        [DataMember] public string MarketList { get; set; }
-        [DataMember] public int PageNumber { get; set; }
-        [DataMember] public int PageSize { get; set; }
-        [DataMember] public int Proximity { get; set; }
-        [DataMember] public string RoleQuery { get; set; }
-        [DataMember] public string SortOrder { get; set; }
     }
 
     [DataContract(Name = "JobSearchConfig", Namespace = "http://xml.lanvoto.com/services")]
-    public class JobSearchConfig
+    public class JobSearchConfig : com.lanvoto.jobSearchService.JobSearchConfig
     {
-        [DataMember] public int JobCount { get; set; }
-        [DataMember] public int PageCount { get; set; }
-        [DataMember] public int PageNumber { get; set; }
     }
 
     [DataContract(Name = "JobSearchResult", Namespace = "http://xml.lanvoto.com/services")]
