@@ -208,7 +208,7 @@ namespace PelsaTix.Tests
 
             Tap(page, 1);
 
-            Assert.True(WaitFor(() => HeadlessPlatform.Shown.OfType<Rg.Plugins.Popup.Pages.PopupPage>().Any(p => ((p.Content as Frame)?.Content as Label)?.Text == "Account removal failed")));
+            Assert.True(WaitFor(() => Toasts.Contains("Account removal failed")));
             Assert.True(settings.LoggedIn);
             Assert.Contains(Store.Accounts, a => a.Email == Email);
         }

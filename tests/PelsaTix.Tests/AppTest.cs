@@ -65,6 +65,9 @@ namespace PelsaTix.Tests
 
         protected static void Pump(int milliseconds) => HeadlessPlatform.Pump(TimeSpan.FromMilliseconds(milliseconds));
 
+        // The messages the app's short popups showed.
+        protected static System.Collections.Generic.IEnumerable<string> Toasts => HeadlessPlatform.Shown.OfType<Rg.Plugins.Popup.Pages.PopupPage>().Select(p => ((p.Content as Frame)?.Content as Label)?.Text).Where(t => t != null);
+
         public void Dispose()
         {
             Task.Run(() => Server.DisposeAsync().AsTask()).Wait();

@@ -23,9 +23,6 @@ namespace PelsaTix.Tests
             return (T)Shell.CurrentPage;
         }
 
-        // The messages the app's short popups showed.
-        static IEnumerable<string> Toasts => HeadlessPlatform.Shown.OfType<PopupPage>().Select(p => ((p.Content as Frame)?.Content as Label)?.Text).Where(t => t != null);
-
         static bool Shows(Page page, string name) => page.FindByName<VisualElement>(name).IsVisible;
 
         ConnectViewModel ActivityTab()
