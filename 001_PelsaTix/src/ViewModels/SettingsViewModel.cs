@@ -97,6 +97,7 @@ namespace PelsaTix.ViewModels
 
             // Delete account
             string removeResult = null;
+            bool boolResult = false;
             string removeUrl = string.Format("https://www.recruitment.example/services/CandidateService.svc/RemoveAccount", new object[0]);
             try
             {
@@ -109,7 +110,6 @@ namespace PelsaTix.ViewModels
                     request.Timeout = 30000;
                     removeResult = SendRequest(request);
                 }
-                bool boolResult = false;
                 if (!string.IsNullOrEmpty(removeResult))
                 {
                     // The response body is read as a DataContract-serialized bool.
@@ -119,14 +119,10 @@ namespace PelsaTix.ViewModels
                         boolResult = (bool)boolSerializer.ReadObject(memoStream);
                     }
                 }
-                if (!boolResult)
-                {
-                    Popup.StartPopup("Account removal failed");
-                    IsBusy = false;
-                    return;
-                }
             }
-            catch (Exception)
+            catch (Exception) { }
+            // No reply, a reply that does not parse, and a refusal all leave the account in place.
+            if (!boolResult)
             {
                 Popup.StartPopup("Account removal failed");
                 IsBusy = false;
