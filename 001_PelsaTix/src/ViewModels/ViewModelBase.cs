@@ -91,11 +91,6 @@ namespace PelsaTix.ViewModels
 
         }
 
-        ~ViewModelBase()
-        {
-            Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
-        }
-
         public async void OnAppearing()
         {
             Task.Delay(1000);
