@@ -141,11 +141,7 @@ namespace PelsaTix.ViewModels
                     // Sorted by application date, newest first. Null entries are skipped.
                     foreach (var job in jobs.ToList().Where(x => x != null).OrderByDescending(x => x.ApplicationDate))
                     {
-                        if (job != null)
-                        {
-                            MainThread.BeginInvokeOnMainThread(() => AppList.Add(new RecentAppModel(job)));
-                           
-                        }
+                        MainThread.BeginInvokeOnMainThread(() => AppList.Add(new RecentAppModel(job)));
                     }
                 }
             }
