@@ -21,9 +21,14 @@ namespace PelsaTix
 {
     public partial class App : Application
     {
+        // The version check that sets the first MainPage; a link or a tapped notification waits
+        // for it, so its page replaces the check's one as when the check ended in the constructor.
+        private Task versionCheck;
+
         /// <summary>
         /// Order matters here. InitializeComponent and Barrel.ApplicationId must be set before any
-        /// Barrel call, and CheckVersion assigns MainPage before the rest of startup runs.
+        /// Barrel call. CheckVersion starts before the rest of startup runs and assigns MainPage
+        /// once the server has answered, without holding the main thread.
         /// </summary>
         public App(string ssID)
         {
@@ -38,7 +43,7 @@ namespace PelsaTix
             LocalizationResourceManager.Current.Init(PelsaTix.Resources.TextResourcing.SavedSearches.ResourceManager);
 
             //check version for upgrade.
-            CheckVersion(ssID);
+            versionCheck = CheckVersion(ssID);
 
             //get country
             RegionInfo MarketRegion = RegionInfo.CurrentRegion;
@@ -67,8 +72,10 @@ namespace PelsaTix
             CrossFirebasePushNotification.Current.OnTokenRefresh += Current_OnTokenRefresh;
 
             //registering listeners
-            MessagingCenter.Subscribe<object, string>(this, "Notif", (obj, id) =>
+            MessagingCenter.Subscribe<object, string>(this, "Notif", async (obj, id) =>
             {
+                await versionCheck;
+
                 bool LoggedIn = false;
                 // LogStatus is kept as text and parsed with bool.Parse, so any value other than
                 // "True" or "False" throws here.
@@ -116,6 +123,7 @@ namespace PelsaTix
         protected override async void OnAppLinkRequestReceived(Uri uri)
         {
             base.OnAppLinkRequestReceived(uri);
+            await versionCheck;
 
             // Only the two app hosts with exactly one path segment are handled, e.g. "/123" gives
             // Segments {"/", "123"}. Any other link is ignored and MainPage stays as it is.
@@ -280,10 +288,10 @@ namespace PelsaTix
         }
 
         /// <summary>
-        /// Runs synchronously inside the constructor and always sets MainPage, except when the
-        /// response parses but the serializer throws.
+        /// The requests run off the main thread, and the rest on it. It always sets MainPage, except
+        /// when the response parses but the serializer throws.
         /// </summary>
-        private void CheckVersion(string ssID)
+        private async Task CheckVersion(string ssID)
         {
             //send request
             string response = null;
@@ -302,7 +310,7 @@ namespace PelsaTix
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
                 request.Timeout = 30000;
 
-                response = SendRequest(request);
+                response = await Task.Run(() => SendRequest(request));
             }
 
             //process request

@@ -207,6 +207,22 @@ namespace PelsaTix.Tests
         }
 
         [Fact]
+        public void ShareJob_NotSent_SaysSoInsteadOfEmailed()
+        {
+            var detail = OpenJob("100101");
+            var sharing = ((JobDetailViewModel)detail.BindingContext).ShareJobCommand.ExecuteAsync();
+            Assert.True(WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is EmailJobPage));
+            var popup = (EmailJobPage)PopupNavigation.Instance.PopupStack.Last();
+            popup.FindByName<Entry>("Email").Text = "friend@example.org";
+            System.Threading.Tasks.Task.Run(() => Server.StopAsync()).Wait();
+
+            ((EmailJobViewModel)popup.BindingContext).OkCommand.Execute(null);
+
+            Assert.True(WaitFor(() => sharing.IsCompleted && Toasts.Contains("Failed to email the job details")));
+            Assert.DoesNotContain("The job details have been emailed.", Toasts);
+        }
+
+        [Fact]
         public void ExternalApply_OpensTheEmployersFormInTheBrowser()
         {
             var detail = OpenJob("100107");
@@ -223,6 +239,7 @@ namespace PelsaTix.Tests
             var detail = OpenJob("100101");
             var form = AnswerRequired(OpenForm(detail), "guest@example.net");
             Assert.True(form.HasReqAnswer && form.ReqQsAnswered);
+            Assert.False(form.HasOpAnswer);
             Run(form.NoAnswersOpQsCommand.ExecuteAsync);
             var optional = Page<AnswerQuestionPage>();
             optional.FindByName<Editor>("Detail").Text = "I like .NET";
@@ -267,6 +284,11 @@ namespace PelsaTix.Tests
             Assert.True(WaitFor(() => !recent.IsBusy));
             Assert.True(recent.HasApps);
             Assert.Equal("IT Support Analyst", Assert.Single(recent.AppList).Title);
+
+            // The next form starts with the CV chosen last, in the application it sends.
+            form = OpenForm(OpenJob("100101"));
+            Assert.True(WaitFor(() => form.HasCV));
+            Assert.Equal("cv1001", form.JobApp.CV.Id);
         }
 
         [Fact]

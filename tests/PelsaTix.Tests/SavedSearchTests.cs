@@ -26,6 +26,7 @@ namespace PelsaTix.Tests
         {
             Start();
             PopupNavigation.Instance.Pushed += (s, e) => popups.Add((e.Page.Content as Frame)?.Content is Label l ? l.Text : e.Page.GetType().Name);
+            Assert.True(WaitFor(() => Shell?.CurrentPage is HomePage));
             Shell.CurrentItem.CurrentItem = Shell.CurrentItem.Items.Single(tab => tab.Title == "Activity");
             Assert.True(WaitFor(() => Shell.CurrentPage is ConnectPage));
             connect = (ConnectViewModel)Shell.CurrentPage.BindingContext;
@@ -149,13 +150,39 @@ namespace PelsaTix.Tests
             lock (Store)
                 Store.Jobs.AddRange(Enumerable.Range(1, 55).Select(i => { var j = Store.Jobs[0].Copy(); j.JobID = "9" + i.ToString("000"); return j; }));
             var list = OpenList();
-            var run = (SavedSearchesJobListViewModel)Open<SavedSearchJobListPage>(() => list.SavedSearchSelectCommand.ExecuteAsync(list.SavedSearches.Single())).BindingContext;
+            // The threads that change the list the page shows, from the page's push on.
+            var threads = new List<int>();
+            Shell.DescendantAdded += (s, e) =>
+            {
+                if (e.Element is SavedSearchJobListPage added)
+                    ((System.ComponentModel.INotifyPropertyChanged)added.BindingContext).PropertyChanged += (o, a) => { if (a.PropertyName == nameof(SavedSearchesJobListViewModel.Items) || a.PropertyName == nameof(SavedSearchesJobListViewModel.HasResults)) threads.Add(Environment.CurrentManagedThreadId); };
+            };
+            SavedSearchesJobListViewModel run;
+            lock (Store) // the server answers once the page is shown
+                run = (SavedSearchesJobListViewModel)Open<SavedSearchJobListPage>(() => list.SavedSearchSelectCommand.ExecuteAsync(list.SavedSearches.Single())).BindingContext;
             Assert.True(WaitFor(() => run.SearchComplete));
             Assert.Equal((50, "57 jobs found"), (run.Items.Count, run.Subtitle));
+            run.Items.CollectionChanged += (o, a) => threads.Add(Environment.CurrentManagedThreadId);
 
             Run(() => run.LoadItemsCommand.ExecuteAsync());
             Assert.True(WaitFor(() => run.Items.Count == 57 && !run.Searching));
             Assert.True(run.Items.Last().LastJob);
+            Assert.NotEmpty(threads);
+            Assert.All(threads, id => Assert.Equal(Environment.CurrentManagedThreadId, id));
+        }
+
+        [Fact]
+        public void Run_ServerFails_SaysSoAndLeaves()
+        {
+            var list = OpenList();
+            lock (Store)
+                Store.Jobs.Add(null);
+
+            Open<SavedSearchJobListPage>(() => list.SavedSearchSelectCommand.ExecuteAsync(list.SavedSearches.Single()));
+
+            Assert.True(WaitFor(() => popups.Contains("Failed to get Search results")));
+            Assert.True(WaitFor(() => Shell.CurrentPage is SavedSearchesCustomTab));
+            Pump(200);
         }
 
         [Fact]
@@ -218,6 +245,21 @@ namespace PelsaTix.Tests
             Assert.True(WaitFor(() => Saved().Single().Item.Query.KeywordQuery == "engineer"));
             Assert.Equal((100, "3"), (Saved().Single().Item.EmailFrequency, Saved().Single().Item.Query.Days));
             Assert.True(WaitFor(() => Shell.CurrentPage is SavedSearchesCustomTab));
+        }
+
+        [Fact]
+        public void Edit_NotSaved_SaysSo()
+        {
+            var list = OpenList();
+            var page = Open<EditSavedSearchPage>(() => list.SavedSearchEdit.ExecuteAsync(list.SavedSearches.Single()));
+            var edit = (EditSavedSearchViewModel)page.BindingContext;
+            Assert.True(WaitFor(() => edit.SearchOptions.Count == 5));
+            page.FindByName<Entry>("NewKeywords").Text = "engineer";
+            Task.Run(() => Server.StopAsync()).Wait();
+
+            Run(() => edit.EditSearchCommand.ExecuteAsync());
+
+            Assert.True(WaitFor(() => popups.Contains("Failed to save the search changes")));
         }
 
         [Fact]

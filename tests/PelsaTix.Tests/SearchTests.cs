@@ -194,6 +194,16 @@ namespace PelsaTix.Tests
             Assert.True(WaitFor(() => home.IndustryTxt == "1 industry"));
         }
 
+        // Shell builds a routed page with its parameterless constructor: a search with no criteria.
+        [Fact]
+        public void SearchRoute_ShowsAnEmptyRefineSearch()
+        {
+            Home();
+            Run(() => Shell.GoToAsync("SearchPage"));
+            var vm = (SearchViewModel)Showing<SearchPage>().BindingContext;
+            Assert.Null(vm.Search.Keywords);
+        }
+
         [Fact]
         public void History_KeepsEachSearchNewestFirstAndRunsItAgain()
         {
@@ -302,8 +312,23 @@ namespace PelsaTix.Tests
         public void Scroll_LoadsTheNextPagesUpToTheLast()
         {
             SixtyMoreInLeeds();
-            var results = Search(Home(), "", "Leeds");
+            var home = Home();
+            // The threads that change the list the page shows, from the page's push on.
+            var threads = new System.Collections.Generic.List<int>();
+            Shell.DescendantAdded += (s, e) =>
+            {
+                if (e.Element is JobListPage page)
+                    ((System.ComponentModel.INotifyPropertyChanged)page.BindingContext).PropertyChanged += (o, a) => { if (a.PropertyName == nameof(JobListViewModel.Items) || a.PropertyName == nameof(JobListViewModel.HasResults)) threads.Add(Environment.CurrentManagedThreadId); };
+            };
+            lock (Store) // the server answers once the page is shown
+            {
+                home.FindByName<Entry>("NewLoc").Text = "Leeds";
+                ((IButtonController)home.FindByName<Button>("SearchBtn")).SendClicked();
+                Showing<JobListPage>();
+            }
+            var results = Results();
             Assert.Equal(50, results.Items.Count);
+            results.Items.CollectionChanged += (o, a) => threads.Add(Environment.CurrentManagedThreadId);
 
             results.LoadItemsCommand.ExecuteAsync();
             Assert.True(WaitFor(() => results.Items.Count == 62));
@@ -311,6 +336,35 @@ namespace PelsaTix.Tests
             results.LoadItemsCommand.ExecuteAsync();
             Pump(200);
             Assert.Equal(62, results.Items.Count);
+            Assert.NotEmpty(threads);
+            Assert.All(threads, id => Assert.Equal(Environment.CurrentManagedThreadId, id));
+        }
+
+        [Fact]
+        public void Scroll_AfterAFailedPage_LoadsThatPageAgain()
+        {
+            SixtyMoreInLeeds();
+            var results = Search(Home(), "", "Leeds");
+            Store.Jobs.Add(null);
+            results.LoadItemsCommand.ExecuteAsync();
+            Assert.True(WaitFor(() => Toasts.Contains("Failed to retrieve search") && !results.Searching));
+            Store.Jobs.Remove(null);
+
+            results.LoadItemsCommand.ExecuteAsync();
+
+            Assert.True(WaitFor(() => results.Items.Count == 62));
+        }
+
+        [Fact]
+        public void Scroll_AfterATapWithNoJob_LoadsTheNextPage()
+        {
+            SixtyMoreInLeeds();
+            var results = Search(Home(), "", "Leeds");
+
+            results.JobTapped.ExecuteAsync(null);
+            results.LoadItemsCommand.ExecuteAsync();
+
+            Assert.True(WaitFor(() => results.Items.Count == 62));
         }
 
         [Fact]

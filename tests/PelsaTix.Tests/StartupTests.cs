@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using MonkeyCache.FileStore;
 using PelsaTix.ViewModels;
 using PelsaTix.Views;
@@ -54,7 +57,8 @@ namespace PelsaTix.Tests
         {
             Store.LowestVersion = "99.0";
             Start();
-            var view = Assert.IsType<UnsupportedView>(App.MainPage);
+            Assert.True(WaitFor(() => App.MainPage is UnsupportedView));
+            var view = (UnsupportedView)App.MainPage;
             Assert.Equal(Store.Settings.UnsupportedMessage, view.FindByName<Label>("Label").Text);
         }
 
@@ -63,6 +67,22 @@ namespace PelsaTix.Tests
         {
             Environment.SetEnvironmentVariable("PELSATIX_SERVICES", "http://127.0.0.1:9");
             Start();
+            Assert.True(WaitFor(() => Shell?.CurrentPage is HomePage));
+        }
+
+        // A network that takes its time: the version check waits for it off the main thread.
+        [Fact]
+        public void Start_ServerSlowToAnswer_ReturnsAtOnceAndOpensWhenItFails()
+        {
+            var silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            Environment.SetEnvironmentVariable("PELSATIX_SERVICES", "http://" + silent.LocalEndpoint);
+            var clock = Stopwatch.StartNew();
+            Start();
+            Assert.True(clock.Elapsed < TimeSpan.FromSeconds(5));
+            Assert.Null(App.MainPage);
+
+            silent.Stop();
             Assert.True(WaitFor(() => Shell?.CurrentPage is HomePage));
         }
 

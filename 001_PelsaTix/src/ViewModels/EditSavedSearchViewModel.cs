@@ -654,7 +654,7 @@ namespace PelsaTix.ViewModels
                     SavedSearchData.Posted = sl.SelectableItems.Where(x => x.Selected).SingleOrDefault().Id;
                     break;
                 case MultiItemSelectListViewModel.EnumListType.JobType:
-                    SavedSearchData.JobType = sl.SelectableItems.Where(x => x.Selected).SingleOrDefault().Id;
+                    SavedSearchData.JobType = sl.SelectableItems.Where(x => x.Selected).SingleOrDefault()?.Id;
                     break;
                 case MultiItemSelectListViewModel.EnumListType.Email:
                     SavedSearchData.EmailAlert = int.Parse(sl.SelectableItems.Where(x => x.Selected).SingleOrDefault().Id);
@@ -1171,6 +1171,10 @@ namespace PelsaTix.ViewModels
                 {
                     System.Console.WriteLine("");
                 }
+
+                // The page closes either way, so a change that did not reach the service is told.
+                if (responseString == null)
+                    Popup.StartPopup("Failed to save the search changes");
             });
 
         }

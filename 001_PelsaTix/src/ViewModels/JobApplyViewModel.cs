@@ -162,8 +162,9 @@ namespace PelsaTix.ViewModels
             CheckLoginStatus();
             if (LoggedIn)
             {
-                // GetCVList and GetAppAuth run at the same time. Each one sets its own properties,
-                // so neither relies on the other finishing first.
+                // GetCVList and GetAppAuth run at the same time. Each one sets its own properties
+                // and both attach a restored CV to the application, so neither relies on the other
+                // finishing first.
                 new Task(GetCVList).Start();
                 new Task(() => { GetAppAuth(jobId); }).Start();
             }
@@ -246,7 +247,7 @@ namespace PelsaTix.ViewModels
 
             foreach (QuestionModel qs in JobApp.OpQuestions)
             {
-                if (!string.IsNullOrEmpty(qs.Text))
+                if (!string.IsNullOrEmpty(qs.CurrentAnswer))
                 {
                     HasOpAnswer = true;
                 }
@@ -1062,6 +1063,8 @@ namespace PelsaTix.ViewModels
                         if (cv != null)
                         {
                             CV = new CVModel(cv);
+                            // GetAppAuth may have attached the empty CV to the application already.
+                            JobApp.CV = CV;
                             CvAnswered = true;
                         }
                     }

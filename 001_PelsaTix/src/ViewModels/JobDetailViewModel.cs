@@ -266,9 +266,12 @@ namespace PelsaTix.ViewModels
                 {
                     if (!IsNotConnected)
                     {
-                        SendJob(output.Item2);
+                        var sent = SendJob(output.Item2);
                         await Task.Delay(1000);
-                        Popup.StartPopup(Resources.TextResourcing.Mobile.ResourceManager.GetString("jobDetailsEmailed"));
+                        if (sent)
+                            Popup.StartPopup(Resources.TextResourcing.Mobile.ResourceManager.GetString("jobDetailsEmailed"));
+                        else
+                            Popup.StartPopup("Failed to email the job details");
                     }
                     else
                     {
@@ -290,10 +293,10 @@ namespace PelsaTix.ViewModels
         }
 
         /// <summary>
-        /// Exceptions are swallowed and the response is not checked, so the caller reports success
-        /// either way.
+        /// True once the service answered. Exceptions are swallowed and give false, as does no
+        /// answer after three attempts.
         /// </summary>
-        public void SendJob(string email)
+        public bool SendJob(string email)
         {
             try
             {
@@ -306,12 +309,13 @@ namespace PelsaTix.ViewModels
                     response = SendRequest(req);
 
                 }
-                    
+                return response != null;
             }
             catch (Exception ex)
             {
 
             }
+            return false;
         }
 
         /// <summary>

@@ -75,9 +75,9 @@ namespace PelsaTix.ViewModels
         public bool CacheSearch { get; set; }
 
         /// <summary>
-        /// Starts the first search and the history write on background tasks, so the view model is
-        /// returned before any results exist. IsBusy stays true and SearchComplete false until
-        /// PerformSearch finishes.
+        /// Queues the first search on the main thread, with its request on a background task, and
+        /// starts the history write on a background task, so the view model is returned before any
+        /// results exist. IsBusy stays true and SearchComplete false until PerformSearch finishes.
         /// </summary>
         public JobListViewModel(SearchModel search, bool cacheSearch)
         {
@@ -98,7 +98,7 @@ namespace PelsaTix.ViewModels
 
             });
 
-            perfomSearch.Start();
+            perfomSearch.Start(TaskScheduler.FromCurrentSynchronizationContext());
 
             LoadItemsCommand = new AsyncCommand(ExecuteLoadItemsCommand);
 
@@ -143,6 +143,8 @@ namespace PelsaTix.ViewModels
                 Searching = true;
 
 
+                // Queued on the main thread, which the bound Items must be changed on; the request
+                // itself runs on a background task.
                 Task doJobs = new Task(() =>
                 {
 
@@ -151,7 +153,7 @@ namespace PelsaTix.ViewModels
                 });
 
 
-                doJobs.Start();
+                doJobs.Start(TaskScheduler.FromCurrentSynchronizationContext());
 
 
             }
@@ -169,9 +171,20 @@ namespace PelsaTix.ViewModels
             {
 
 
+                var pageResult = await Task.Run(() => GetJobsClient(SearchResult.Query));
+
+                // A failed fetch (no Config) keeps the last page's result and steps its page
+                // number back, so the next scroll asks for the same page again.
+                if (pageResult.Config == null)
+                {
+                    SearchResult.Query.PageNumber--;
+                    Searching = false;
+                    return;
+                }
+
                 // This replaces SearchResult with the new page, so Config and Query afterwards
                 // describe this page.
-                SearchResult = GetJobsClient(SearchResult.Query);
+                SearchResult = pageResult;
 
                 List<Tuple<string, DateTime>> viewedJobs = new List<Tuple<string, DateTime>>();
 
@@ -292,7 +305,7 @@ namespace PelsaTix.ViewModels
             };
 
 
-            SearchResult = GetJobsClient(jsq);
+            SearchResult = await Task.Run(() => GetJobsClient(jsq));
 
             if (SearchResult.Jobs != null)
             {
@@ -475,6 +488,7 @@ namespace PelsaTix.ViewModels
 
             if (item == null)
             {
+                Searching = false;
                 return;
             }
 
@@ -728,13 +742,19 @@ namespace PelsaTix.ViewModels
                     request.Headers.Add("x-jsauth", jsAuth);
                 }
 
-                using (var streamWriter = new StreamWriter(request.GetRequestStream()))
+                // Opening the request stream connects, so a network failure throws here and
+                // counts as a failed attempt.
+                try
                 {
-                    streamWriter.Write(searchString);
+                    using (var streamWriter = new StreamWriter(request.GetRequestStream()))
+                    {
+                        streamWriter.Write(searchString);
 
+                    }
+
+                    result = SendRequest(request);
                 }
-
-                result = SendRequest(request);
+                catch (WebException) { }
 
                 attempt++;
             }

@@ -154,11 +154,13 @@ namespace PelsaTix.ViewModels
                 {
                     SearchResult.Query.PageNumber++;
                     Searching = true;
+                    // Queued on the main thread, which the bound Items must be changed on; the
+                    // request itself runs on a background task.
                     var task = new Task(() =>
                     {
                         DoJobs();
                     });
-                    task.Start();
+                    task.Start(TaskScheduler.FromCurrentSynchronizationContext());
                 }
             }
             else if(SavedSearchResult != null)
@@ -173,7 +175,7 @@ namespace PelsaTix.ViewModels
                     {
                         DoRestrictedJobs();
                     });
-                    task.Start();
+                    task.Start(TaskScheduler.FromCurrentSynchronizationContext());
                 }
             }
         }
@@ -186,7 +188,7 @@ namespace PelsaTix.ViewModels
         {
             try
             {
-                SearchResult = GetJobsJobSearch(SearchResult.Query);
+                SearchResult = await Task.Run(() => GetJobsJobSearch(SearchResult.Query));
 
                 if (SearchResult == null)
                 {
@@ -246,7 +248,7 @@ namespace PelsaTix.ViewModels
         {
             try
             {
-                SavedSearchResult = GetRunSavedSearch(SSid);
+                SavedSearchResult = await Task.Run(() => GetRunSavedSearch(SSid));
 
                 if (SavedSearchResult == null)
                 {
@@ -319,8 +321,10 @@ namespace PelsaTix.ViewModels
                 // AllSavedJobs to mark each job as saved.
                 GetSavedJobs();
                 
-                RunSavedSearch(SavedSearch.SearchID);
                 IsBusy = false;
+                // The first page is shown on the main thread, which the bound Items must be
+                // changed on; its request runs on a background task.
+                Device.BeginInvokeOnMainThread(() => RunSavedSearch(SavedSearch.SearchID));
             }
             catch (Exception)
             {
@@ -394,12 +398,13 @@ namespace PelsaTix.ViewModels
         {
             IsBusy = true;
             Items = new ObservableCollection<JobItem>();
-            SavedSearchResult = GetRunSavedSearch(id);
+            SavedSearchResult = await Task.Run(() => GetRunSavedSearch(id));
 
             if (SavedSearchResult == null)
             {
                 Popup.StartPopup("Failed to get Search results");
                 await Application.Current.MainPage.Navigation.PopAsync();
+                return;
             }
 
             List<Tuple<string, DateTime>> viewedJobs = new List<Tuple<string, DateTime>>();
@@ -671,7 +676,7 @@ namespace PelsaTix.ViewModels
             {
                 // The query is posted as DataContract XML, and the response is parsed with
                 // DataContractSerializer as well.
-                new DataContractSerializer(typeof(com.lanvoto.SavedSearchService.JobSearchQuery)).WriteObject(ms, search);
+                new DataContractSerializer(typeof(com.lanvoto.jobSearchService.JobSearchQuery)).WriteObject(ms, search);
                 ms.Seek(0, SeekOrigin.Begin);
 
                 using (var sr = new StreamReader(ms))

@@ -16,7 +16,7 @@ namespace PelsaTix.Views
 
             // The pill templates find EmailSelectCommand by looking up an ancestor whose context
             // is an AddSavedSearchViewModel, so taps depend on this assignment.
-            BindingContext = vm;            
+            BindingContext = _viewModel = vm;            
         }
     }
 }

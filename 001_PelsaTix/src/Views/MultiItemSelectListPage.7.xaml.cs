@@ -40,9 +40,9 @@ namespace PelsaTix.Views
                 return;
             }
 
-            // A null limit makes this comparison false, so every item is selected; once the count
-            // reaches the limit, the item passed in is unselected instead.
-            if (ItemsController.Instance.NumItemsSelected >= limit)
+            // A selected item is unselected. A null limit makes the count comparison false, so an
+            // unselected item is selected; once the count reaches the limit, it stays unselected.
+            if (item.Selected || ItemsController.Instance.NumItemsSelected >= limit)
             {
                 UnSelectItem(item);
             }

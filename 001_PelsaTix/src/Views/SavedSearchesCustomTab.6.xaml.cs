@@ -17,14 +17,16 @@ namespace PelsaTix.Views
     public partial class SavedSearchesCustomTab : ContentPage
     {
         /// <summary>
-        /// Page is built only from its XAML; no view model or services are wired here, so
-        /// BindingContext comes from the markup or the caller.
+        /// Page built by its route: it shows all saved searches, as the Activity tab's saved
+        /// searches entry does.
         /// </summary>
         public SavedSearchesCustomTab()
         {
             // Must run first: it creates the XAML-declared controls and named fields, which stay
             // null until it returns.
             InitializeComponent();                        
+            AddMultiSelectBar();
+            BindingContext = _viewModel = new SavedSearchesViewModel(true);
         }
     }    
 }

@@ -16,6 +16,7 @@ namespace PelsaTix.Views
         public SearchPage()
         {
             InitializeComponent();
+            BindingContext = _viewModel = new SearchViewModel(new Models.SearchModel());
         }
 
         void InitializeComponent()
