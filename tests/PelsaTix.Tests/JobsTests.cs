@@ -185,13 +185,19 @@ namespace PelsaTix.Tests
             Assert.False(Barrel.Current.Exists("SavedJobs"));
         }
 
+        // The advert's share popup; sharing ends once the popup's answer has been handled.
+        EmailJobPage SharePopup(string id, out System.Threading.Tasks.Task sharing)
+        {
+            var detail = OpenJob(id);
+            sharing = ((JobDetailViewModel)detail.BindingContext).ShareJobCommand.ExecuteAsync();
+            Assert.True(WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is EmailJobPage));
+            return (EmailJobPage)PopupNavigation.Instance.PopupStack.Last();
+        }
+
         [Fact]
         public void ShareJob_ChecksTheAddressAndTheServerMailsIt()
         {
-            var detail = OpenJob("100101");
-            var sharing = ((JobDetailViewModel)detail.BindingContext).ShareJobCommand.ExecuteAsync();
-            Assert.True(WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is EmailJobPage));
-            var popup = (EmailJobPage)PopupNavigation.Instance.PopupStack.Last();
+            var popup = SharePopup("100101", out var sharing);
             var vm = (EmailJobViewModel)popup.BindingContext;
 
             popup.FindByName<Entry>("Email").Text = "not an address";
@@ -209,10 +215,7 @@ namespace PelsaTix.Tests
         [Fact]
         public void ShareJob_NotSent_SaysSoInsteadOfEmailed()
         {
-            var detail = OpenJob("100101");
-            var sharing = ((JobDetailViewModel)detail.BindingContext).ShareJobCommand.ExecuteAsync();
-            Assert.True(WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is EmailJobPage));
-            var popup = (EmailJobPage)PopupNavigation.Instance.PopupStack.Last();
+            var popup = SharePopup("100101", out var sharing);
             popup.FindByName<Entry>("Email").Text = "friend@example.org";
             System.Threading.Tasks.Task.Run(() => Server.StopAsync()).Wait();
 
