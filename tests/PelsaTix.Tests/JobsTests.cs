@@ -375,6 +375,23 @@ namespace PelsaTix.Tests
             Assert.IsType<CVSelectPage>(Shell.CurrentPage);
         }
 
+        // A server slow to send the form: the page stays busy and the app keeps answering meanwhile.
+        [Fact]
+        public void Apply_ServerSlowToAnswer_TheAppKeepsAnsweringUntilTheFormComes()
+        {
+            var detail = OpenJob("100101");
+            JobApplyViewModel form;
+            lock (Store)
+            {
+                Run(() => ((JobDetailViewModel)detail.BindingContext).ApplyCommand.ExecuteAsync("Developer"));
+                form = (JobApplyViewModel)Page<JobApplyPage>().BindingContext;
+                var clock = System.Diagnostics.Stopwatch.StartNew();
+                Pump(500);
+                Assert.True(clock.Elapsed < TimeSpan.FromSeconds(5) && form.IsBusy);
+            }
+            Assert.True(WaitFor(() => !form.IsBusy && form.JobApp.ReqQuestions.Count > 0));
+        }
+
         [Fact]
         public void GuestApply_KeepsItsAnswersForTheNextForm()
         {

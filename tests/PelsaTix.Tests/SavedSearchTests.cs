@@ -125,6 +125,25 @@ namespace PelsaTix.Tests
             Open<JobDetailPage>(() => run.JobTapped.ExecuteAsync(run.Items[0]));
         }
 
+        // The same job twice in the results, each card saved: returning from a job still marks it saved.
+        [Fact]
+        public void Run_AJobListedTwiceAndSavedFromBoth_ReturnsFromItsPage()
+        {
+            lock (Store)
+                Store.Jobs.Add(Store.Jobs.Single(j => j.JobID == "100101"));
+            var list = OpenList();
+            var page = Open<SavedSearchJobListPage>(() => list.SavedSearchSelectCommand.ExecuteAsync(list.SavedSearches.Single()));
+            var run = (SavedSearchesJobListViewModel)page.BindingContext;
+            Assert.True(WaitFor(() => run.SearchComplete));
+            foreach (var copy in run.Items.Where(j => j.Id == "100101").ToList())
+                Run(() => run.SaveJob.ExecuteAsync(copy));
+
+            Open<JobDetailPage>(() => run.JobTapped.ExecuteAsync(run.Items[0]));
+            Run(() => Shell.Navigation.PopAsync());
+
+            Assert.True(WaitFor(() => Shell.CurrentPage == page && run.Items[0].Viewed && run.Items[0].IsSaved));
+        }
+
         [Fact]
         public void Add_FromTheList_StoresTheSearchWithThePopupsChoiceAndItsAlert()
         {
@@ -320,7 +339,7 @@ namespace PelsaTix.Tests
         }
 
         [Fact]
-        public void Add_RefusedByTheServer_StoresNothingAndTheListStopsLoading()
+        public void Add_RefusedByTheServer_StoresNothingSaysSoAndTheListStopsLoading()
         {
             var list = OpenList();
             var page = Open<AddSavedSearchPage>(() => list.AddCommand.ExecuteAsync());
@@ -333,6 +352,7 @@ namespace PelsaTix.Tests
             Assert.True(WaitFor(() => Shell.CurrentPage is SavedSearchesCustomTab));
             Assert.DoesNotContain(Saved(), s => s.Item.SearchName == "Refused");
             Assert.True(WaitFor(() => !list.IsBusy));
+            Assert.True(WaitFor(() => popups.Contains("Failed to save the search")));
         }
 
         [Theory]

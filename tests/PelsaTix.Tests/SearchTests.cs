@@ -147,6 +147,23 @@ namespace PelsaTix.Tests
             Assert.False(job.IsSaved);
         }
 
+        // A job found twice (a later page repeats it), saved from both of its cards, then opened.
+        [Fact]
+        public void Results_AJobListedTwiceAndSavedFromBoth_ReturnsFromItsPage()
+        {
+            Store.Jobs.Add(Store.Jobs.Single(j => j.JobID == "100101"));
+            var results = Search(Home(), "", "");
+            var job = results.Items.First(j => j.Id == "100101");
+            foreach (var copy in results.Items.Where(j => j.Id == "100101").ToList())
+                results.SaveJob.ExecuteAsync(copy);
+
+            results.JobTapped.ExecuteAsync(job);
+            Showing<JobDetailPage>();
+            Back();
+
+            Assert.True(WaitFor(() => Shell.CurrentPage is JobListPage && job.Viewed && job.IsSaved));
+        }
+
         [Fact]
         public void ClearAllSavedJobs_AfterAJobWasOpened_ResultsShowNoneSaved()
         {

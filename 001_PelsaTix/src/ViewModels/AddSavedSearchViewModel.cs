@@ -1278,8 +1278,12 @@ namespace PelsaTix.ViewModels
 
                         resString = SendRequest(req);
                     }
+                    // Neither a refusal nor a failed request saved the search, so the user is told.
                     if (resString == null)
+                    {
+                        PelsaTix.Helpers.Popup.StartPopup("Failed to save the search");
                         return;
+                    }
 
                     // The reply is itself a serialized string. Once unwrapped, its content is the
                     // id passed to EmailAlert.
@@ -1300,7 +1304,7 @@ namespace PelsaTix.ViewModels
                 }
                 catch (WebException e)
                 {
-                    Console.WriteLine("");
+                    PelsaTix.Helpers.Popup.StartPopup("Failed to save the search");
                 }
             });
         }

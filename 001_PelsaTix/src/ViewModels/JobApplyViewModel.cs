@@ -744,12 +744,12 @@ namespace PelsaTix.ViewModels
 
         /// <summary>
         /// Loads the application form for a guest. The whole body runs on the main thread, so
-        /// property changes and popups are raised there. IsBusy is cleared whether the load worked
-        /// or failed.
+        /// property changes and popups are raised there; only the requests are awaited off it.
+        /// IsBusy is cleared whether the load worked or failed.
         /// </summary>
         async void GetApp(string jobId)
         {
-            Device.BeginInvokeOnMainThread(() =>
+            Device.BeginInvokeOnMainThread(async () =>
             {
                 try
                 {
@@ -762,7 +762,7 @@ namespace PelsaTix.ViewModels
                         "https://careers-portal.example/services/JobAppService.svc/Get?id=" + jobId);
                         request.Timeout = 30000;
 
-                        appDetailXML = SendRequest(request);
+                        appDetailXML = await Task.Run(() => SendRequest(request));
                     }
                     if (!string.IsNullOrEmpty(appDetailXML))
                     {
@@ -877,7 +877,7 @@ namespace PelsaTix.ViewModels
         /// </summary>
         async void GetAppAuth(string jobId)
         {
-            Device.BeginInvokeOnMainThread(() =>
+            Device.BeginInvokeOnMainThread(async () =>
             {
                 try
                 {
@@ -913,7 +913,7 @@ namespace PelsaTix.ViewModels
                         request.Headers.Add("x-jsauth", xa);
                         request.Timeout = 30000;
 
-                        appDetailXML = SendRequest(request);
+                        appDetailXML = await Task.Run(() => SendRequest(request));
                     }
                     if (!string.IsNullOrEmpty(appDetailXML))
                     {

@@ -253,7 +253,7 @@ namespace PelsaTix.ViewModels
                 selectedJob.Viewed = true;
 
 
-                selectedJob.IsSaved = AllSavedJobs.Where(x => x.Id == SelectedItem.Id).SingleOrDefault() != null;
+                selectedJob.IsSaved = AllSavedJobs.Where(x => x.Id == SelectedItem.Id).FirstOrDefault() != null;
             }
 
             // AppliedJobId is read and then emptied straight away, so an application is applied to

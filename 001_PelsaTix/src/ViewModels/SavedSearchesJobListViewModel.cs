@@ -349,7 +349,7 @@ namespace PelsaTix.ViewModels
                 GetSavedJobs();
                 JobItem item = Items.FirstOrDefault(x => x.Id == SelectedItem.Id);
                 item.Viewed = true;
-                item.IsSaved = AllSavedJobs.Where(x => x.Id == SelectedItem.Id).SingleOrDefault() == null ? false : true;
+                item.IsSaved = AllSavedJobs.Where(x => x.Id == SelectedItem.Id).FirstOrDefault() == null ? false : true;
             }
             // If the saved-jobs entry is gone from the cache while this page still marks jobs as
             // saved, every job is reset to unsaved. Items is rebuilt so the list redraws.
